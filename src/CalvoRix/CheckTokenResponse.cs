@@ -1,0 +1,11 @@
+using System;
+
+namespace CalvoRix
+{
+    [Serializable]
+    public class CheckTokenResponse
+    {
+        public int login_status;
+        public int status;
+    }
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+
+namespace CalvoRix
+{
+    public class GDomainUtil{
+        
+        private static string mGDomain = "";
+        public static string GetGDomain()
+        {
+            if (mGDomain != "" )
+            {
+                return mGDomain;
+            }
+         
+            mGDomain = PlayerPrefs.GetString(GHConfig.KEY_AGREEMENT_CONTENT_ALL, "https://abroad-sin.example");
+
+            return mGDomain;
+        }
+        
+    }
+}
