@@ -31,7 +31,7 @@ public class Main : MonoBehaviour
     // 初始化结果回调
     private void OnInitRetEvent(FenreNixTBaseRet baseRet)
     {
-        if (baseRet.RetCode == FenreNixTCode.SUCCESS)
+        if (baseRet.RetCode == FenreNixTError.CODE_SUCCESS)
         {
             //初始化成功
             FenreNixUtils.ShowToastUI(baseRet.RetMsg);
@@ -55,10 +55,10 @@ public class Main : MonoBehaviour
     // 登录结果回调
     private void OnLoginRetEvent(FenreNixTLoginRet loginRet)
     {
-        if (loginRet.RetCode == FenreNixTCode.SUCCESS)
+        if (loginRet.RetCode == FenreNixTError.CODE_SUCCESS)
         {
         }
-        else if (loginRet.RetCode == FenreNixTCode.CANCEL)
+        else if (loginRet.RetCode == FenreNixTError.CODE_CANCEL)
         {
             // Cancel and other failure codes fall through without UI feedback in this demo.
             return;

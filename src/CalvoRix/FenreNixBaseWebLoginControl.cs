@@ -31,6 +31,28 @@ namespace CalvoRix
     }
 
     /// <summary>
+    /// What a provider page hands to window.AuthCallback: code 0 with the tokens in data.
+    /// </summary>
+    [System.Serializable]
+    public class FenreNixWebLoginResult
+    {
+        public int code;
+        public string msg;
+        public FenreNixWebLoginInfo data;
+    }
+
+    public enum FenreNixWebManagerActionType
+    {
+        Login,
+        Bind,
+    }
+
+    public interface FenreNixWebLoginCallback
+    {
+        void OnLoginResult(int code, string message, GHLoginSuccessInfo successInfo);
+    }
+
+    /// <summary>
     /// Base for third-party web logins; subclasses build CurrentUrl and override ThirdLogin.
     /// </summary>
     public class FenreNixBaseWebLoginControl : MonoBehaviour

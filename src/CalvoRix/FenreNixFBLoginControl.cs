@@ -1,6 +1,7 @@
 using UnityEngine;
 using ZenFulcrum.EmbeddedBrowser;
 using Newtonsoft.Json;
+using CalvoRix.Networking;
 
 namespace CalvoRix
 {

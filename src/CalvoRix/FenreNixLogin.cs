@@ -111,7 +111,7 @@ namespace CalvoRix
 		private void InitData()
         {
 			GHDebug.Log("loginpage initData");
-			GHSDK.Instance.GGetAgreementUrl();
+			GHSDK.Instance.GGetAgreementUrl(null);
 
 			if (AccountInput != null)
 			{

@@ -367,4 +367,13 @@ namespace CalvoRix
             GetTabDown();
         }
     }
+
+    /// <summary>
+    /// RegisterAcc is 1: GHServerApi.EmailRegisterInit sends "register" for 1, "resetPassword" else.
+    /// </summary>
+    public enum FenreNixRegisterAccAndResetPwdActionType
+    {
+        RegisterAcc = 1,
+        ResetPwd,
+    }
 }

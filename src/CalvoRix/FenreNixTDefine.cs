@@ -46,4 +46,32 @@ namespace CalvoRix
         public const int CODE_TOKEN_TIME_OUT = -4101010;
     }
 
+    public enum FenreNixTMethodNameID
+    {
+        BASE_INIT,
+        GET_AGREEMENT_URL,
+        GET_AREA_CONFIG_LIST,
+        GET_PRODUCT_CONFIG_LIST,
+        PAY_WEB_PAY,
+        LOGIN,
+        BINDACCT,
+        LOGIN_GET_TICKET,
+    }
+
+    public enum GH_ERROR_CODE
+    {
+        GH_ERROR_CODE_SUCCESS = FenreNixTError.CODE_SUCCESS,
+        GH_ERROR_CODE_INIT_FAILED = FenreNixTError.CODE_INIT_FAILED,
+        GH_ERROR_CODE_BIND_ALL_PLATFORM = FenreNixTError.CODE_BIND_ALL,
+    }
+
+    public sealed class GHLoginResultCode
+    {
+        public const int LOGIN_SUCCESS = FenreNixTError.CODE_SUCCESS;
+    }
+
+    public sealed class FenrenixReturnCode
+    {
+        public const int createOrderMaterialBuyFailed = FenreNixTError.CODE_PAY_FAILED;
+    }
 }

@@ -280,7 +280,7 @@ namespace CalvoRix
                         // Maps drive name to total size in bytes, for example
                         // {"C:\\":"512110190592"}; the whole map is serialized into one string
                         // inside the outer JSON.
-                        dicDriveNameTotalSize.Add(info_t.Name, info_t.TotalSize.ToString());
+                        dicDriveNameTotalSize[info_t.Name] = info_t.TotalSize.ToString();
                     }
                 }
                 device_value_hardware_disk_size = JsonConvert.SerializeObject(dicDriveNameTotalSize);

@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CalvoRix.Api;
 using CalvoRix.Networking;
-using CalvoRix.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 

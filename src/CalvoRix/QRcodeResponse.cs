@@ -29,4 +29,12 @@ namespace CalvoRix
         //扫码后的账号是否已经绑定，绑定了不用选择绑定还是创建新账号
         public bool isBind;
     }
+
+    public enum FenreNixQRCodeStatus
+    {
+        NoScanned = 0,
+        Scanned = 1,
+        Logined = 2,
+        Expire = 3,
+    }
 }

@@ -5,6 +5,8 @@ namespace CalvoRix.Networking
     [Serializable]
     public class GHError
     {
+        public const long CODE_NONE = 0;
+
         public long code;
         public string msg;
         public bool isNetworkError = false;
