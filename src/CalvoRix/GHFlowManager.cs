@@ -182,7 +182,7 @@ namespace CalvoRix
             GHServerApi.GetAreaInfo(
                  delegate (CalvoRix.Networking.GHError err, GHAreaInfo data)
                  {
-                     gCallback((int)err.code, err.msg, data.message);
+                     gCallback((int)err.code, err.msg, data?.message);
                  }
              );
         }
@@ -209,7 +209,7 @@ namespace CalvoRix
             GHServerApi.GetProductInfo(
                  delegate (CalvoRix.Networking.GHError err, GHProductInfo data)
                  {
-                     gCallback((int)err.code, err.msg, data.message);
+                     gCallback((int)err.code, err.msg, data?.message);
                  }
              );
         }
