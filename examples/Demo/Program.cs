@@ -183,7 +183,7 @@ void Call(string name, string[] args)
     object result = method.Invoke(null, values);
     if (method.ReturnType != typeof(void))
     {
-        Console.WriteLine("returned: " + (result as string ?? JsonConvert.SerializeObject(result)));
+        Console.WriteLine("returned: " + (result as string ?? JsonConvert.SerializeObject(result, new StringEnumConverter())));
     }
 }
 

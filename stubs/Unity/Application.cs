@@ -336,7 +336,9 @@ namespace UnityEngine
                     s_Values = new Dictionary<string, object>();
                     if (File.Exists(file))
                     {
-                        foreach (JProperty p in JObject.Parse(File.ReadAllText(file)).Properties())
+                        // Strings stay as they were written (no date parsing).
+                        JObject values = JsonConvert.DeserializeObject<JObject>(File.ReadAllText(file), new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
+                        foreach (JProperty p in values.Properties())
                         {
                             s_Values[p.Name] = p.Value.Type == JTokenType.Integer ? (object)(int)p.Value
                                 : p.Value.Type == JTokenType.Float ? (object)(float)p.Value : (string)p.Value;
