@@ -11,6 +11,7 @@ namespace Security.Server
 
         private readonly Dictionary<string, Order> m_Orders = new();
         private readonly Dictionary<string, QrCode> m_QrCodes = new();
+        private string m_LastQrCode;
 
         private sealed class Order
         {
@@ -67,6 +68,9 @@ namespace Security.Server
             {
                 var qr = new QrCode { Key = Rand(), Issued = DateTime.UtcNow };
                 m_QrCodes[qr.Key] = qr;
+                m_LastQrCode = qr.Key;
+                // What the phone app would read from the picture.
+                Console.WriteLine("qr code " + qr.Key + ": " + r.Base + "/web/qrcode/scan?codeKey=" + qr.Key);
                 byte[] png = Png.QrCode(r.Base + "/web/qrcode/scan?codeKey=" + qr.Key);
                 return new { codeKey = qr.Key, picData = "data:image/png;base64," + Convert.ToBase64String(png) };
             });

@@ -81,6 +81,9 @@ namespace Security.Server
         // The last code mailed to that address, or null.
         public string LastCode(string email) => Locked(() => m_LastCodes.GetValueOrDefault(email ?? ""));
 
+        // The key of the last QR code that /web/qrcode/get issued.
+        public string LastQrCode => Locked(() => m_LastQrCode);
+
         // The events received by /report/ge/app, oldest first.
         public IReadOnlyList<JsonObject> Events => Locked(() => m_Events.ToList());
 
