@@ -119,8 +119,10 @@ namespace CalvoRix
             if (Callback != null)
             {
                 Callback(code, msg, outInfo);
+                Callback = null;
             }
-            // Destroyed after every result, so Callback fires at most once per instance.
+            // Cleared and destroyed after the first result, so Callback fires at most once per
+            // instance even if the page answers before the destroy at the end of the frame.
             GameObject.Destroy(this.gameObject);
         }
 
