@@ -39,12 +39,12 @@ namespace Security.Tests
         {
             FenreNixUtils.ShowToastUI("");
             FenreNixUtils.ShowToastUI("Saved");
-            Assert.Equal(new[] { "Saved" }, ToastTexts());
+            Assert.Equal(new[] { "Saved" }, SdkTest.Toasts());
 
             PlayerLoop.RunFor(1.9f);
-            Assert.Equal(new[] { "Saved" }, ToastTexts());
+            Assert.Equal(new[] { "Saved" }, SdkTest.Toasts());
             PlayerLoop.RunFor(0.15f);
-            Assert.Empty(ToastTexts());
+            Assert.Empty(SdkTest.Toasts());
         }
 
         [Fact]
@@ -219,21 +219,6 @@ namespace Security.Tests
                 FenreNixLoginType.Google, FenreNixLoginType.Facebook }, new FenreNixAppConfigurationDetail { login_type = "11101110" }.LoginTypes);
             Assert.Equal(new[] { FenreNixLoginType.Guest }, new FenreNixAppConfigurationDetail { login_type = "00010001" }.LoginTypes);
             Assert.Empty(new FenreNixAppConfigurationDetail { login_type = "1110111" }.LoginTypes);
-        }
-
-        private static List<string> ToastTexts()
-        {
-            Transform canvas = GameObject.Find("Canvas").transform;
-            var texts = new List<string>();
-            for (int i = 0; i < canvas.childCount; i++)
-            {
-                Transform child = canvas.GetChild(i);
-                if (child && child.name.StartsWith("GHShowToast"))
-                {
-                    texts.Add(child.Find("GHShowToastTx").GetComponent<Text>().text);
-                }
-            }
-            return texts;
         }
     }
 }

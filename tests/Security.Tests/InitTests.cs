@@ -13,7 +13,6 @@ namespace Security.Tests
     public class InitTests : SdkTest
     {
         private const string Login = "FenreNixLogin(Clone)/";
-        private const string Register = "FenreNixRegisterAccAndResetPwd(Clone)/";
 
         [Fact]
         public void InitSucceedsAndASecondInitAnswersAtOnce()
@@ -175,7 +174,7 @@ namespace Security.Tests
         public void SetLoginAreaIsRecordedForTheSignedInUser()
         {
             Init();
-            string userId = SignUp("area@mail.example");
+            string userId = SignUp("area@mail.example").userid;
 
             FenreNixT.SetLoginArea("2", "201");
             RunUntil(() => Server.LoginArea(userId) != null);
@@ -221,26 +220,8 @@ namespace Security.Tests
             Assert.Equal(AppId, (string)before["fenrenix_app_id"]);
             Assert.Equal("", (string)before["fenrenix_userid"]);
 
-            string userId = SignUp("device@mail.example");
+            string userId = SignUp("device@mail.example").userid;
             Assert.Equal(userId, (string)JObject.Parse(FenreNixTDeviceInfo.GetDeviceInfo())["fenrenix_userid"]);
-        }
-
-        /// <summary>Registers a new account through the real login dialog; returns its user id.</summary>
-        private string SignUp(string email)
-        {
-            FenreNixTLogin.Login();
-            PlayerLoop.Step(3);
-            Click(Login + "Agreement/AgreementToggle");
-            Click(Login + "LoginContent/EmailLoginBgPanel/RegisterText");
-            Type(Register + "AccountInput", email);
-            Click(Register + "SendCodeBtn");
-            RunUntil(() => Server.LastCode(email) != null);
-            Type(Register + "VerCodeInput", Server.LastCode(email));
-            Type(Register + "PwdInput", "abc123");
-            Type(Register + "ConfirmPwdInput", "abc123");
-            FenreNixTLoginRet ret = Await<FenreNixTLoginRet>(FenreNixTMethodNameID.LOGIN, () => Click(Register + "SureBtn"));
-            Assert.Equal(0, ret.RetCode);
-            return ret.userid;
         }
     }
 }

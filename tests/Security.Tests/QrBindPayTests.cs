@@ -18,7 +18,6 @@ namespace Security.Tests
         private const string Switch = Login + "/SwitchScanLoginTypePanel";
         private const string Qr = Login + "/LoginContent/FenreNixQRCodeManager";
         private const string Status = Qr + "/QRCodeScanStatusText";
-        private const string Form = "FenreNixRegisterAccAndResetPwd(Clone)/";
         private const string Bind = "GHBindPlatformsDialog(Clone)";
         private const string EmailBind = "FenreNixEmailBindDialog(Clone)/";
         private const string PayPage = "GHPayPage(Clone)";
@@ -29,7 +28,7 @@ namespace Security.Tests
         public void QrCodeConfirmedOnThePhoneSignsIn()
         {
             Init();
-            string userid = SignUp();
+            string userid = SignUp(Address).userid;
             FenreNixTLogin.Logout();
             OpenLogin();
             Click(Switch);
@@ -84,7 +83,7 @@ namespace Security.Tests
         public void BindAcctBindsEachProviderUntilAllAreBound()
         {
             Init();
-            SignUp();
+            SignUp(Address);
             for (int i = 0; i < Providers.Length; i++)
             {
                 OpenBindView();
@@ -136,7 +135,7 @@ namespace Security.Tests
             Assert.NotEqual(0, signedOut.RetCode);
             Assert.Null(Find(Bind));
 
-            SignUp();
+            SignUp(Address);
             OpenBindView();
             FenreNixTLoginRet closed = Await<FenreNixTLoginRet>(FenreNixTMethodNameID.BINDACCT, () => Click(Bind + "/CloseBtn"));
             Assert.Equal(FenreNixTError.CODE_CANCEL, closed.RetCode);
@@ -148,7 +147,7 @@ namespace Security.Tests
         public void PayShowsTheOrderPageAndReportsUnpaidOnClose()
         {
             Init();
-            SignUp();
+            SignUp(Address);
             OpenPayPage();
             FenreNixTBaseRet ret = Await<FenreNixTBaseRet>(FenreNixTMethodNameID.PAY_WEB_PAY, () => Click(PayPage + "/GHCloseWebShow"));
             Assert.Equal(FenreNixTError.CODE_PAY_FAILED, ret.RetCode);
@@ -160,7 +159,7 @@ namespace Security.Tests
         public void PaySucceedsForAnOrderMarkedPaid()
         {
             Init();
-            SignUp();
+            SignUp(Address);
             Assert.True(Server.MarkPaid(OpenPayPage()));
             FenreNixTBaseRet ret = Await<FenreNixTBaseRet>(FenreNixTMethodNameID.PAY_WEB_PAY, () => Click(PayPage + "/GHCloseWebShow"));
             Assert.Equal(0, ret.RetCode);
@@ -174,7 +173,7 @@ namespace Security.Tests
             FenreNixTBaseRet signedOut = Await<FenreNixTBaseRet>(FenreNixTMethodNameID.PAY_WEB_PAY, () => FenreNixT.Pay("trace1", "g1", "1", "gem_60", "ext"));
             Assert.Equal(FenreNixTError.CODE_USER_NOT_LOGIN, signedOut.RetCode);
 
-            SignUp();
+            SignUp(Address);
             FenreNixTBaseRet unknown = Await<FenreNixTBaseRet>(FenreNixTMethodNameID.PAY_WEB_PAY, () => FenreNixT.Pay("trace1", "g1", "1", "gem_0", "ext"));
             Assert.NotEqual(0, unknown.RetCode);
             Assert.Equal("下单失败：Unknown product", unknown.RetMsg);
@@ -244,23 +243,6 @@ namespace Security.Tests
             FenreNixTLogin.Login();
             PlayerLoop.Step(3);
             Assert.NotNull(Find(Login));
-        }
-
-        /// <summary>Registers an account through the sign-in dialog's register view; its user id.</summary>
-        private string SignUp()
-        {
-            OpenLogin();
-            Click(Login + "/Agreement/AgreementToggle");
-            Click(Login + "/LoginContent/EmailLoginBgPanel/RegisterText");
-            Type(Form + "AccountInput", Address);
-            Click(Form + "SendCodeBtn");
-            RunUntil(() => Server.LastCode(Address) != null);
-            Type(Form + "VerCodeInput", Server.LastCode(Address));
-            Type(Form + "PwdInput", "abc123");
-            Type(Form + "ConfirmPwdInput", "abc123");
-            FenreNixTLoginRet ret = Await<FenreNixTLoginRet>(FenreNixTMethodNameID.LOGIN, () => Click(Form + "SureBtn"));
-            Assert.Equal(0, ret.RetCode);
-            return ret.userid;
         }
 
         private void OpenBindView()

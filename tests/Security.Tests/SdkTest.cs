@@ -104,6 +104,33 @@ namespace Security.Tests
             PlayerLoop.Step(5);
         }
 
+        /// <summary>
+        /// Registers through the sign-in dialog's register view (opening the dialog and ticking the
+        /// agreement when needed); check runs once the view is shown.
+        /// </summary>
+        protected FenreNixTLoginRet SignUp(string address, string password = "abc123", Action check = null)
+        {
+            const string Form = "FenreNixRegisterAccAndResetPwd(Clone)/";
+            if (Find("FenreNixLogin(Clone)") == null)
+            {
+                FenreNixTLogin.Login();
+                PlayerLoop.Step(3);
+            }
+            if (!Find("FenreNixLogin(Clone)/Agreement/AgreementToggle").GetComponent<Toggle>().isOn)
+            {
+                Click("FenreNixLogin(Clone)/Agreement/AgreementToggle");
+            }
+            Click("FenreNixLogin(Clone)/LoginContent/EmailLoginBgPanel/RegisterText");
+            check?.Invoke();
+            Type(Form + "AccountInput", address);
+            Click(Form + "SendCodeBtn");
+            RunUntil(() => Server.LastCode(address) != null);
+            Type(Form + "VerCodeInput", Server.LastCode(address));
+            Type(Form + "PwdInput", password);
+            Type(Form + "ConfirmPwdInput", password);
+            return Await<FenreNixTLoginRet>(FenreNixTMethodNameID.LOGIN, () => Click(Form + "SureBtn"));
+        }
+
         /// <summary>An active object under Canvas, by the path that the demo console uses.</summary>
         protected static GameObject Find(string path)
         {
@@ -131,7 +158,7 @@ namespace Security.Tests
         }
 
         /// <summary>The texts of the toasts on screen.</summary>
-        protected static List<string> Toasts()
+        internal static List<string> Toasts()
         {
             GameObject canvas = GameObject.Find("Canvas");
             List<string> toasts = new List<string>();

@@ -426,24 +426,6 @@ namespace Security.Tests
             Type(Email + "AccountInput", address);
         }
 
-        /// <summary>Registers through the open dialog's register view; check runs once the view is shown.</summary>
-        private FenreNixTLoginRet SignUp(string address, string password, Action check = null)
-        {
-            if (!Find(Dialog + "/Agreement/AgreementToggle").GetComponent<Toggle>().isOn)
-            {
-                Click(Dialog + "/Agreement/AgreementToggle");
-            }
-            Click(Email + "RegisterText");
-            check?.Invoke();
-            Type(Form + "AccountInput", address);
-            Click(Form + "SendCodeBtn");
-            RunUntil(() => Server.LastCode(address) != null);
-            Type(Form + "VerCodeInput", Server.LastCode(address));
-            Type(Form + "PwdInput", password);
-            Type(Form + "ConfirmPwdInput", password);
-            return Await<FenreNixTLoginRet>(FenreNixTMethodNameID.LOGIN, () => Click(Form + "SureBtn"));
-        }
-
         private FenreNixTLoginRet PasswordSignIn(string address, string password, bool agree = true)
         {
             if (agree)
