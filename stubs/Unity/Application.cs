@@ -375,32 +375,5 @@ namespace UnityEngine
             Values[key] = value;
             Write();
         }
-
-        public static bool HasKey(string key)
-        {
-            return Values.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            if (Values.Remove(key))
-            {
-                Write();
-            }
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Write();
-        }
-
-        public static void Save()
-        {
-            if (Values != null)
-            {
-                Write();
-            }
-        }
     }
 }

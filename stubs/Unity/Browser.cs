@@ -42,11 +42,6 @@ namespace ZenFulcrum.EmbeddedBrowser
             get { return m_Token is JObject o && o.TryGetValue(key, out JToken v) ? new JSONNode(v) : new JSONNode(null); }
         }
 
-        public bool IsValid
-        {
-            get { return m_Token != null; }
-        }
-
         /// <summary>The JSON text of the value.</summary>
         public string AsJSON
         {

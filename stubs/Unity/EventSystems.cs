@@ -20,11 +20,6 @@ namespace UnityEngine.EventSystems
         public BaseEventData(EventSystem eventSystem)
         {
         }
-
-        public GameObject selectedObject
-        {
-            get { return EventSystem.current.currentSelectedGameObject; }
-        }
     }
 
     public class PointerEventData : BaseEventData
@@ -41,8 +36,6 @@ namespace UnityEngine.EventSystems
         }
 
         public InputButton button { get; set; }
-        public Vector2 position { get; set; }
-        public GameObject pointerPress { get; set; }
     }
 
     public interface IEventSystemHandler
@@ -190,11 +183,6 @@ namespace UnityEngine.SceneManagement
         public string name
         {
             get { return "SampleScene"; }
-        }
-
-        public bool isLoaded
-        {
-            get { return true; }
         }
     }
 

@@ -27,11 +27,6 @@ namespace UnityEngine.Events
             m_PersistentCalls.Add(new PersistentCall { Target = target, Method = method });
         }
 
-        public int GetPersistentEventCount()
-        {
-            return m_PersistentCalls.Count;
-        }
-
         /// <summary>A copy for an instantiated object: persistent calls retargeted, no runtime listeners.</summary>
         internal UnityEventBase CloneFor(Dictionary<Object, Object> map)
         {

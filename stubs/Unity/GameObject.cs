@@ -295,15 +295,6 @@ namespace UnityEngine
             SceneGraph.Reparent(gameObject, parent);
         }
 
-        public void SetAsLastSibling()
-        {
-            if (m_Parent != null)
-            {
-                m_Parent.m_Children.Remove(this);
-                m_Parent.m_Children.Add(this);
-            }
-        }
-
         /// <summary>A descendant by relative path ("A/B"), inactive ones included.</summary>
         public Transform Find(string path)
         {

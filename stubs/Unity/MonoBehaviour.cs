@@ -32,14 +32,6 @@ namespace UnityEngine
             return co;
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-            {
-                routine.m_Done = true;
-            }
-        }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine co in PlayerLoop.s_Coroutines)
@@ -62,15 +54,6 @@ namespace UnityEngine
             PlayerLoop.s_Invokes.RemoveAll(i => i.Target == this);
         }
 
-        public void CancelInvoke(string methodName)
-        {
-            PlayerLoop.s_Invokes.RemoveAll(i => i.Target == this && i.Method == methodName);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return PlayerLoop.s_Invokes.Exists(i => i.Target == this && i.Method == methodName);
-        }
     }
 
     /// <summary>Runs the Unity messages of behaviours as objects are added, activated and destroyed.</summary>

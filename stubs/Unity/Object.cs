@@ -22,11 +22,6 @@ namespace UnityEngine
             set { m_Name = value; }
         }
 
-        public int GetInstanceID()
-        {
-            return m_InstanceId;
-        }
-
         public override string ToString()
         {
             return this ? name + " (" + GetType().FullName + ")" : "null";
@@ -93,11 +88,6 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t)
         {
             PlayerLoop.QueueDestroy(obj, t);
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            SceneGraph.DestroyNow(obj);
         }
 
         /// <summary>The object's root survives PlayerLoop.Reset, as it would a scene load.</summary>
