@@ -238,7 +238,7 @@ namespace CalvoRix
             loginDlgScript.LoginType = FenreNixLoginType.Facebook;
             loginDlgScript.Callback = delegate (int code, string msg, Dictionary<string, string> response)
             {
-
+                gCallback?.Invoke(code, msg);
             };
         }
         #endregion----------------

@@ -193,11 +193,14 @@ namespace Security.Tests
         public void FacebookWebDialogLoadsTheFacebookPage()
         {
             Init();
-            GHFlowManager.Instance.ShowFBLoginWebDlg("https://unused.example/");
+            var codes = new List<int>();
+            GHFlowManager.Instance.ShowFBLoginWebDlg("https://unused.example/", (code, msg) => codes.Add(code));
             PlayerLoop.Step(1);
             string url = Find("FenreNixWebLogin(Clone)/GHBrowserGUI").GetComponent<Browser>().Url;
             Assert.StartsWith(Server.BaseUrl + "/login/webview/facebook?", url);
             RunUntil(() => Find("FenreNixWebLogin(Clone)") == null);
+            PlayerLoop.Step(5);
+            Assert.Equal(new[] { 0 }, codes);
         }
 
         [Fact]
