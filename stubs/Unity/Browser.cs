@@ -27,19 +27,9 @@ namespace ZenFulcrum.EmbeddedBrowser
             m_Token = token;
         }
 
-        public static JSONNode Parse(string json)
-        {
-            return new JSONNode(JToken.Parse(json));
-        }
-
         public JSONNode this[int index]
         {
             get { return m_Token is JArray a && index >= 0 && index < a.Count ? new JSONNode(a[index]) : new JSONNode(null); }
-        }
-
-        public JSONNode this[string key]
-        {
-            get { return m_Token is JObject o && o.TryGetValue(key, out JToken v) ? new JSONNode(v) : new JSONNode(null); }
         }
 
         /// <summary>The JSON text of the value.</summary>
@@ -47,34 +37,11 @@ namespace ZenFulcrum.EmbeddedBrowser
         {
             get { return m_Token == null ? "undefined" : m_Token.ToString(Formatting.None); }
         }
-
-        /// <summary>A string or number as text; objects and arrays as JSON; null if missing.</summary>
-        public string Value
-        {
-            get
-            {
-                if (m_Token == null || m_Token.Type == JTokenType.Null)
-                {
-                    return null;
-                }
-                return m_Token is JValue v ? Convert.ToString(v.Value, System.Globalization.CultureInfo.InvariantCulture) : AsJSON;
-            }
-        }
-
-        public static implicit operator string(JSONNode node)
-        {
-            return node?.Value;
-        }
-
-        public override string ToString()
-        {
-            return AsJSON;
-        }
     }
 
+    /// <summary>The SDK passes null: new windows are not opened here.</summary>
     public interface INewWindowHandler
     {
-        Browser CreateBrowser(Browser parent);
     }
 
     public class CookieManager
@@ -90,10 +57,8 @@ namespace ZenFulcrum.EmbeddedBrowser
     {
         public enum NewWindowAction
         {
-            Ignore = 1,
-            Redirect,
-            NewBrowser,
-            NewWindow,
+            Redirect = 2,
+            NewWindow = 4,
         }
 
         private sealed class Page
@@ -116,8 +81,6 @@ namespace ZenFulcrum.EmbeddedBrowser
         private Page m_Pending;
         private int m_PendingFrame;
         private string m_Url = "";
-        internal NewWindowAction m_NewWindowAction = NewWindowAction.Ignore;
-        internal INewWindowHandler m_NewWindowHandler;
 
         public event Action<JSONNode> onLoad;
 
@@ -182,10 +145,9 @@ namespace ZenFulcrum.EmbeddedBrowser
             m_Functions[name] = fn;
         }
 
+        /// <summary>Pages open no new windows here, so the choice is not kept.</summary>
         public void SetNewWindowHandler(NewWindowAction action, INewWindowHandler newWindowHandler)
         {
-            m_NewWindowAction = action;
-            m_NewWindowHandler = newWindowHandler;
         }
 
         private void Show(Page page)

@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.EventSystems (UIBehaviour, event data, EventSystem with the
 // selected object, EventTrigger, IPointerClickHandler, ExecuteEvents: how the host clicks) and
-// UnityEngine.SceneManagement (the active scene's name).
+// UnityEngine.SceneManagement (empty: only imported).
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -63,7 +63,6 @@ namespace UnityEngine.EventSystems
                 }
                 return s_Current;
             }
-            set { s_Current = value; }
         }
 
         public GameObject currentSelectedGameObject
@@ -72,11 +71,6 @@ namespace UnityEngine.EventSystems
         }
 
         public void SetSelectedGameObject(GameObject selected)
-        {
-            m_Selected = selected;
-        }
-
-        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
         {
             m_Selected = selected;
         }
@@ -178,19 +172,8 @@ namespace UnityEngine.EventSystems
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
+    /// <summary>GHHomeLogin imports this namespace and uses nothing from it.</summary>
+    internal static class SceneManager
     {
-        public string name
-        {
-            get { return "SampleScene"; }
-        }
-    }
-
-    public static class SceneManager
-    {
-        public static Scene GetActiveScene()
-        {
-            return new Scene();
-        }
     }
 }

@@ -27,17 +27,6 @@ namespace UnityEngine.Events
             m_PersistentCalls.Add(new PersistentCall { Target = target, Method = method });
         }
 
-        /// <summary>A copy for an instantiated object: persistent calls retargeted, no runtime listeners.</summary>
-        internal UnityEventBase CloneFor(Dictionary<Object, Object> map)
-        {
-            var copy = (UnityEventBase)Activator.CreateInstance(GetType(), true);
-            foreach (PersistentCall call in m_PersistentCalls)
-            {
-                copy.AddPersistentCall(map.TryGetValue(call.Target, out Object t) ? t : call.Target, call.Method);
-            }
-            return copy;
-        }
-
         /// <summary>Calls each persistent method with no argument, or with the event's argument.</summary>
         protected void InvokePersistent(object[] args)
         {
@@ -95,11 +84,6 @@ namespace UnityEngine.Events
             m_Calls.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            m_Calls.Remove(call);
-        }
-
         /// <summary>Removes the runtime listeners only; persistent calls stay, as in Unity.</summary>
         public void RemoveAllListeners()
         {
@@ -124,11 +108,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             m_Calls.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            m_Calls.Remove(call);
         }
 
         /// <summary>Removes the runtime listeners only; persistent calls stay, as in Unity.</summary>

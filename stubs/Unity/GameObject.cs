@@ -2,7 +2,6 @@
 // RectTransform (every object's transform is a RectTransform), plus the scene's object graph
 // (root objects, activation, Find, destruction).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 
@@ -16,10 +15,6 @@ namespace UnityEngine
         /// <summary>For a prefab asset loaded by Resources: its definition, rebuilt on Instantiate.</summary>
         internal JObject m_Prefab;
         private readonly RectTransform m_Transform;
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name) : this(name, true)
         {
@@ -133,27 +128,10 @@ namespace UnityEngine
             return null;
         }
 
-        public T GetComponentInChildren<T>(bool includeInactive = false)
+        /// <summary>The first T on this object or an active descendant, when this object is active.</summary>
+        public T GetComponentInChildren<T>()
         {
-            return (T)(object)SceneGraph.FindInChildren(this, typeof(T), includeInactive);
-        }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-        {
-            return SceneGraph.FindInChildren(this, type, includeInactive);
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = m_Transform; t != null; t = t.m_Parent)
-            {
-                T c = t.gameObject.GetComponent<T>();
-                if (c != null)
-                {
-                    return c;
-                }
-            }
-            return default(T);
+            return (T)(object)SceneGraph.FindInChildren(this, typeof(T));
         }
 
         /// <summary>
@@ -223,14 +201,9 @@ namespace UnityEngine
             return m_GameObject.GetComponent(type);
         }
 
-        public T GetComponentInChildren<T>(bool includeInactive = false)
+        public T GetComponentInChildren<T>()
         {
-            return m_GameObject.GetComponentInChildren<T>(includeInactive);
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            return m_GameObject.GetComponentInParent<T>();
+            return m_GameObject.GetComponentInChildren<T>();
         }
     }
 
@@ -261,19 +234,10 @@ namespace UnityEngine
         }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform m_Parent;
         internal readonly List<Transform> m_Children = new List<Transform>();
-
-        public Vector3 localPosition { get; set; }
-        public Vector3 localScale { get; set; } = new Vector3(1, 1, 1);
-
-        public Transform parent
-        {
-            get { return m_Parent; }
-            set { SetParent(value, true); }
-        }
 
         public int childCount
         {
@@ -283,11 +247,6 @@ namespace UnityEngine
         public Transform GetChild(int index)
         {
             return m_Children[index];
-        }
-
-        public void SetParent(Transform parent)
-        {
-            SetParent(parent, true);
         }
 
         public void SetParent(Transform parent, bool worldPositionStays)
@@ -309,22 +268,12 @@ namespace UnityEngine
             }
             return t;
         }
-
-        public IEnumerator GetEnumerator()
-        {
-            return m_Children.ToArray().GetEnumerator();
-        }
     }
 
     public sealed class RectTransform : Transform
     {
         public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
         public Vector2 anchoredPosition { get; set; }
-
-        public Rect rect
-        {
-            get { return new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y); }
-        }
     }
 
     /// <summary>The scene: its root objects, re-parenting and destruction.</summary>
@@ -357,9 +306,9 @@ namespace UnityEngine
             }
         }
 
-        internal static Component FindInChildren(GameObject go, Type type, bool includeInactive)
+        internal static Component FindInChildren(GameObject go, Type type)
         {
-            if (!includeInactive && !go.ActiveChain)
+            if (!go.ActiveChain)
             {
                 return null;
             }
@@ -370,7 +319,7 @@ namespace UnityEngine
             }
             foreach (Transform child in go.transform.m_Children)
             {
-                c = FindInChildren(child.gameObject, type, includeInactive);
+                c = FindInChildren(child.gameObject, type);
                 if (c != null)
                 {
                     return c;

@@ -1,6 +1,6 @@
 // Stand-in for Unity's MonoBehaviour and its messages: Awake, OnEnable, Start, Update, OnDisable
 // and OnDestroy found by reflection (private or public, most-derived declaration), coroutines
-// (YieldInstruction, WaitForSeconds, AsyncOperation, Coroutine, nested IEnumerator) and Invoke.
+// (YieldInstruction, WaitForSeconds, AsyncOperation, nested IEnumerator) and Invoke.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -64,20 +64,17 @@ namespace UnityEngine
         /// <summary>The parameterless instance method of that name declared lowest in the class chain.</summary>
         internal static MethodInfo FindMethod(Type type, string name)
         {
-            lock (s_Methods)
+            if (s_Methods.TryGetValue((type, name), out MethodInfo found))
             {
-                if (s_Methods.TryGetValue((type, name), out MethodInfo found))
-                {
-                    return found;
-                }
-                MethodInfo m = null;
-                for (Type t = type; t != null && t != typeof(MonoBehaviour) && m == null; t = t.BaseType)
-                {
-                    m = t.GetMethod(name, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-                }
-                s_Methods[(type, name)] = m;
-                return m;
+                return found;
             }
+            MethodInfo m = null;
+            for (Type t = type; t != null && t != typeof(MonoBehaviour) && m == null; t = t.BaseType)
+            {
+                m = t.GetMethod(name, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+            }
+            s_Methods[(type, name)] = m;
+            return m;
         }
 
         /// <summary>Calls the message if the behaviour has it; an exception is logged, as Unity does.</summary>
@@ -176,10 +173,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress
-        {
-            get { return isDone ? 1f : 0f; }
-        }
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -222,9 +215,6 @@ namespace UnityEngine
                 case AsyncOperation op:
                     ready = op.isDone;
                     break;
-                case Coroutine co:
-                    ready = co.m_Done;
-                    break;
                 default:
                     ready = true;
                     break;
@@ -254,19 +244,7 @@ namespace UnityEngine
                 if (!more)
                 {
                     m_Stack.Pop();
-                    if (m_Stack.Count == 0)
-                    {
-                        m_Done = true;
-                        // Coroutines waiting on this one resume in the same frame.
-                        foreach (Coroutine waiter in PlayerLoop.s_Coroutines.ToArray())
-                        {
-                            if (!waiter.m_Done && waiter.m_Wait == this && waiter.m_Owner && waiter.m_Owner.gameObject.activeInHierarchy)
-                            {
-                                waiter.m_Wait = null;
-                                waiter.Advance();
-                            }
-                        }
-                    }
+                    m_Done = m_Stack.Count == 0;
                     continue;
                 }
                 object yielded = top.Current;

@@ -60,7 +60,6 @@ namespace UnityEngine.Networking
 
     public sealed class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; internal set; }
     }
 
     public class UnityWebRequest : IDisposable
@@ -76,16 +75,6 @@ namespace UnityEngine.Networking
         private readonly Dictionary<string, string> m_RequestHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         private Dictionary<string, string> m_ResponseHeaders;
 
-        public UnityWebRequest()
-        {
-            method = kHttpVerbGET;
-        }
-
-        public UnityWebRequest(string url) : this()
-        {
-            this.url = url;
-        }
-
         public UnityWebRequest(string url, string method)
         {
             this.url = url;
@@ -94,12 +83,9 @@ namespace UnityEngine.Networking
 
         public string url { get; set; }
         public string method { get; set; }
-        /// <summary>Seconds; 0 means no timeout.</summary>
-        public int timeout { get; set; }
         public UploadHandler uploadHandler { get; set; }
         public DownloadHandler downloadHandler { get; set; }
         public long responseCode { get; private set; }
-        public bool isDone { get; private set; }
         public bool isNetworkError { get; private set; }
         public bool isHttpError
         {
@@ -161,8 +147,7 @@ namespace UnityEngine.Networking
             {
                 error = "Malformed URL: " + url;
                 isNetworkError = true;
-                isDone = true;
-                return new UnityWebRequestAsyncOperation { isDone = true, webRequest = this };
+                return new UnityWebRequestAsyncOperation { isDone = true };
             }
             if (uploadHandler?.data != null)
             {
@@ -180,7 +165,7 @@ namespace UnityEngine.Networking
                     message.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
                 }
             }
-            Response response = Send(message, timeout);
+            Response response = Send(message, 0);
             responseCode = response.Status;
             m_ResponseHeaders = response.Headers;
             error = response.Error;
@@ -189,8 +174,7 @@ namespace UnityEngine.Networking
             {
                 downloadHandler.m_Data = response.Body;
             }
-            isDone = true;
-            return new UnityWebRequestAsyncOperation { isDone = true, webRequest = this };
+            return new UnityWebRequestAsyncOperation { isDone = true };
         }
 
         public void Dispose()

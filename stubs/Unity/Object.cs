@@ -1,11 +1,7 @@
 // Stand-in for Unity's UnityEngine.Object: names, instance ids, the "fake null" of destroyed
-// objects, Instantiate (prefab assets are rebuilt from their definition, scene objects are cloned
-// by copying their serialized fields), Destroy, DontDestroyOnLoad and FindObjectOfType.
+// objects, Instantiate (prefab assets are rebuilt from their definition), Destroy,
+// DontDestroyOnLoad and FindObjectOfType.
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Reflection;
-using UnityEngine.Events;
 
 namespace UnityEngine
 {
@@ -60,22 +56,12 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original)
         {
-            return Cloner.Instantiate(original, null);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Cloner.Instantiate(original, parent);
+            return Cloner.Instantiate(original);
         }
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)Cloner.Instantiate(original, null);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)Cloner.Instantiate(original, parent);
+            return (T)Cloner.Instantiate(original);
         }
 
         /// <summary>Destroys the object at the end of the current frame.</summary>
@@ -123,127 +109,23 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Instantiate: builds prefab assets from their definition, clones scene objects.</summary>
+    /// <summary>Instantiate: builds a prefab asset (the only kind the SDK copies) from its definition.</summary>
     internal static class Cloner
     {
-        internal static Object Instantiate(Object original, Transform parent)
+        internal static Object Instantiate(Object original)
         {
             if (original is null)
             {
                 throw new ArgumentException("The Object you want to instantiate is null.");
             }
-            GameObject source = original as GameObject ?? (original as Component)?.gameObject;
-            if (source == null)
+            if (!(original is GameObject source) || source.m_Prefab == null)
             {
-                throw new NotSupportedException("Instantiate of " + original.GetType().Name + " is not supported by the stand-in.");
+                throw new NotSupportedException("The stand-in instantiates prefab assets only, not " + original.name + ".");
             }
-            var map = new Dictionary<Object, Object>();
-            GameObject copy;
-            if (source.m_Prefab != null)
-            {
-                copy = Prefab.Build(source.m_Prefab, false);
-                Pair(source, copy, map);
-            }
-            else
-            {
-                copy = CopyNode(source, map);
-                foreach (KeyValuePair<Object, Object> pair in new List<KeyValuePair<Object, Object>>(map))
-                {
-                    if (pair.Key is Component c && !(c is Transform))
-                    {
-                        CopyFields(c, (Component)pair.Value, map);
-                    }
-                }
-            }
+            GameObject copy = Prefab.Build(source.m_Prefab, false);
             copy.name = source.name + "(Clone)";
-            SceneGraph.Enter(copy, parent, parent == null || parent.gameObject.m_InScene);
-            return map[original];
-        }
-
-        private static void Pair(GameObject a, GameObject b, Dictionary<Object, Object> map)
-        {
-            map[a] = b;
-            for (int i = 0; i < a.m_Components.Count && i < b.m_Components.Count; i++)
-            {
-                map[a.m_Components[i]] = b.m_Components[i];
-            }
-            for (int i = 0; i < a.transform.childCount && i < b.transform.childCount; i++)
-            {
-                Pair(a.transform.GetChild(i).gameObject, b.transform.GetChild(i).gameObject, map);
-            }
-        }
-
-        private static GameObject CopyNode(GameObject src, Dictionary<Object, Object> map)
-        {
-            var go = new GameObject(src.name, false);
-            go.m_ActiveSelf = src.m_ActiveSelf;
-            map[src] = go;
-            map[src.transform] = go.transform;
-            var srt = (RectTransform)src.transform;
-            var drt = (RectTransform)go.transform;
-            drt.sizeDelta = srt.sizeDelta;
-            drt.anchoredPosition = srt.anchoredPosition;
-            drt.localPosition = srt.localPosition;
-            drt.localScale = srt.localScale;
-            foreach (Component c in src.m_Components)
-            {
-                if (c is Transform)
-                {
-                    continue;
-                }
-                var n = (Component)Activator.CreateInstance(c.GetType(), true);
-                if (c is Behaviour b)
-                {
-                    ((Behaviour)n).m_Enabled = b.m_Enabled;
-                }
-                go.Attach(n);
-                map[c] = n;
-            }
-            foreach (Transform child in src.transform.m_Children)
-            {
-                GameObject cc = CopyNode(child.gameObject, map);
-                cc.transform.m_Parent = go.transform;
-                go.transform.m_Children.Add(cc.transform);
-            }
-            return go;
-        }
-
-        /// <summary>Copies the serialized fields (as Unity would), remapping references into the copied tree.</summary>
-        private static void CopyFields(Component src, Component dst, Dictionary<Object, Object> map)
-        {
-            foreach (FieldInfo f in SerializationRules.Fields(src.GetType(), true))
-            {
-                f.SetValue(dst, Remap(f.GetValue(src), map));
-            }
-        }
-
-        private static object Remap(object value, Dictionary<Object, Object> map)
-        {
-            switch (value)
-            {
-                case null:
-                    return null;
-                case Object o:
-                    return map.TryGetValue(o, out Object m) ? m : o;
-                case UnityEventBase e:
-                    return e.CloneFor(map);
-                case Array a:
-                    var arr = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
-                    for (int i = 0; i < a.Length; i++)
-                    {
-                        arr.SetValue(Remap(a.GetValue(i), map), i);
-                    }
-                    return arr;
-                case IList list:
-                    var copy = (IList)Activator.CreateInstance(list.GetType());
-                    foreach (object item in list)
-                    {
-                        copy.Add(Remap(item, map));
-                    }
-                    return copy;
-                default:
-                    return value;
-            }
+            SceneGraph.Enter(copy, null, true);
+            return copy;
         }
     }
 }

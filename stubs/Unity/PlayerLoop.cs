@@ -8,7 +8,7 @@ using ZenFulcrum.EmbeddedBrowser;
 namespace UnityEngine
 {
     /// <summary>
-    /// Host-side driver of the stand-in player. Each Step is one frame of Time.deltaTime (0.05 s):
+    /// Host-side driver of the stand-in player. Each Step is one frame of 0.05 s:
     /// due Invokes and delayed destroys, Start of new behaviours, Update, coroutines, then the
     /// destroys of the frame.
     /// </summary>
@@ -181,11 +181,6 @@ namespace UnityEngine
         public static float time
         {
             get { return (float)PlayerLoop.s_Time; }
-        }
-
-        public static float deltaTime
-        {
-            get { return PlayerLoop.DeltaTime; }
         }
 
         public static int frameCount

@@ -17,40 +17,6 @@ namespace UnityEngine
             this.y = y;
         }
 
-        public static Vector2 zero
-        {
-            get { return new Vector2(0, 0); }
-        }
-
-        public static Vector2 one
-        {
-            get { return new Vector2(1, 1); }
-        }
-
-        public static Vector2 operator +(Vector2 a, Vector2 b)
-        {
-            return new Vector2(a.x + b.x, a.y + b.y);
-        }
-
-        public static Vector2 operator -(Vector2 a, Vector2 b)
-        {
-            return new Vector2(a.x - b.x, a.y - b.y);
-        }
-
-        public static Vector2 operator *(Vector2 a, float d)
-        {
-            return new Vector2(a.x * d, a.y * d);
-        }
-
-        public static implicit operator Vector3(Vector2 v)
-        {
-            return new Vector3(v.x, v.y, 0);
-        }
-
-        public override string ToString()
-        {
-            return "(" + x.ToString("F2") + ", " + y.ToString("F2") + ")";
-        }
     }
 
     [Serializable]
@@ -67,28 +33,14 @@ namespace UnityEngine
             this.z = z;
         }
 
-        public Vector3(float x, float y) : this(x, y, 0)
-        {
-        }
-
         public static Vector3 zero
         {
             get { return new Vector3(0, 0, 0); }
         }
 
-        public static Vector3 one
-        {
-            get { return new Vector3(1, 1, 1); }
-        }
-
         public static implicit operator Vector2(Vector3 v)
         {
             return new Vector2(v.x, v.y);
-        }
-
-        public override string ToString()
-        {
-            return "(" + x.ToString("F2") + ", " + y.ToString("F2") + ", " + z.ToString("F2") + ")";
         }
     }
 
@@ -135,24 +87,9 @@ namespace UnityEngine
             get { return new Color(1, 1, 1, 1); }
         }
 
-        public static Color black
-        {
-            get { return new Color(0, 0, 0, 1); }
-        }
-
-        public static Color clear
-        {
-            get { return new Color(0, 0, 0, 0); }
-        }
-
         public static implicit operator Color(Color32 c)
         {
             return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
-        }
-
-        public override string ToString()
-        {
-            return "RGBA(" + r.ToString("F3") + ", " + g.ToString("F3") + ", " + b.ToString("F3") + ", " + a.ToString("F3") + ")";
         }
     }
 
@@ -171,21 +108,6 @@ namespace UnityEngine
             this.b = b;
             this.a = a;
         }
-
-        public static implicit operator Color32(Color c)
-        {
-            return new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
-        }
-
-        private static byte ToByte(float v)
-        {
-            return (byte)Math.Round(Math.Clamp(v, 0f, 1f) * 255f);
-        }
-
-        public override string ToString()
-        {
-            return "RGBA(" + r + ", " + g + ", " + b + ", " + a + ")";
-        }
     }
 
     public class Texture : Object
@@ -197,7 +119,6 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         private Color32[] m_Pixels;
-        private byte[] m_Encoded;
 
         public Texture2D(int width, int height)
         {
@@ -205,13 +126,7 @@ namespace UnityEngine
             this.height = height;
         }
 
-        /// <summary>The PNG bytes last given to LoadImage, if any.</summary>
-        internal byte[] EncodedData
-        {
-            get { return m_Encoded; }
-        }
-
-        /// <summary>Reads the image size from a PNG's IHDR chunk and keeps the bytes; false if not a PNG.</summary>
+        /// <summary>Reads the image size from a PNG's IHDR chunk; false if not a PNG.</summary>
         public bool LoadImage(byte[] data)
         {
             if (!TryReadPngSize(data, out int w, out int h))
@@ -220,7 +135,6 @@ namespace UnityEngine
             }
             width = w;
             height = h;
-            m_Encoded = data;
             m_Pixels = null;
             return true;
         }
@@ -271,43 +185,21 @@ namespace UnityEngine
     public sealed class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture?.name ?? "" };
+            return new Sprite { texture = texture, name = texture?.name ?? "" };
         }
     }
 
     public class TextAsset : Object
     {
-        private readonly byte[] m_Bytes;
-
-        public TextAsset(string text)
-        {
-            this.text = text;
-            m_Bytes = System.Text.Encoding.UTF8.GetBytes(text);
-        }
-
         internal TextAsset(byte[] bytes)
         {
-            m_Bytes = bytes;
             text = System.Text.Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF');
         }
 
         public string text { get; }
-
-        public byte[] bytes
-        {
-            get { return m_Bytes; }
-        }
-
-        public override string ToString()
-        {
-            return text;
-        }
     }
 
     public sealed class Camera : Behaviour

@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.UI: Graphic, Text, Image, RawImage, Selectable, Button, Toggle,
-// InputField and Dropdown (with the protected virtual item/blocker/list hooks and the private item
-// list m_Items that subclasses read). State and events only: no rendering, no layout engine.
+// InputField and Dropdown (options, caption, Hide, the protected virtual hooks and the private item
+// list m_Items that subclasses use). State and events only: no rendering, no layout engine.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -33,19 +33,12 @@ namespace UnityEngine.UI
     {
         [SerializeField]
         private string m_Text = "";
-        [SerializeField]
-        private int m_FontSize = 14;
+        private const int m_FontSize = 14;
 
         public virtual string text
         {
             get { return m_Text; }
             set { m_Text = value ?? ""; }
-        }
-
-        public int fontSize
-        {
-            get { return m_FontSize; }
-            set { m_FontSize = value; }
         }
 
         /// <summary>Lines (wrapped at the rect's width, a rough glyph width) times the font size.</summary>
@@ -221,41 +214,21 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Dropdown : Selectable, IPointerClickHandler
+    /// <summary>
+    /// Nothing here opens a dropdown list (GHHomeLogin, its only user, is never shown), so there is no
+    /// Show: the options, the caption (the first option), Hide and the hooks that subclasses override.
+    /// </summary>
+    public class Dropdown : Selectable
     {
         public class DropdownItem : MonoBehaviour
         {
             [SerializeField]
             private Text m_Text;
-            [SerializeField]
-            private Image m_Image;
-            [SerializeField]
-            private RectTransform m_RectTransform;
-            [SerializeField]
-            private Toggle m_Toggle;
 
             public Text text
             {
                 get { return m_Text; }
                 set { m_Text = value; }
-            }
-
-            public Image image
-            {
-                get { return m_Image; }
-                set { m_Image = value; }
-            }
-
-            public RectTransform rectTransform
-            {
-                get { return m_RectTransform ? m_RectTransform : (RectTransform)transform; }
-                set { m_RectTransform = value; }
-            }
-
-            public Toggle toggle
-            {
-                get { return m_Toggle; }
-                set { m_Toggle = value; }
             }
         }
 
@@ -264,57 +237,20 @@ namespace UnityEngine.UI
         {
             [SerializeField]
             private string m_Text;
-            [SerializeField]
-            private Sprite m_Image;
-
-            public OptionData()
-            {
-            }
-
-            public OptionData(string text)
-            {
-                m_Text = text;
-            }
 
             public string text
             {
                 get { return m_Text; }
                 set { m_Text = value; }
             }
-
-            public Sprite image
-            {
-                get { return m_Image; }
-                set { m_Image = value; }
-            }
         }
 
-        [Serializable]
-        public class DropdownEvent : UnityEvent<int>
-        {
-        }
-
-        [SerializeField]
-        private RectTransform m_Template;
         [SerializeField]
         private Text m_CaptionText;
         [SerializeField]
-        private int m_Value;
-        [SerializeField]
         private List<OptionData> m_Options = new List<OptionData>();
-        [SerializeField]
-        private DropdownEvent m_OnValueChanged = new DropdownEvent();
 
-        private GameObject m_Dropdown;
-        private GameObject m_Blocker;
         private List<DropdownItem> m_Items = new List<DropdownItem>();
-
-        /// <summary>The (inactive) list object copied by Show; holds a DropdownItem to copy per option.</summary>
-        public RectTransform template
-        {
-            get { return m_Template; }
-            set { m_Template = value; }
-        }
 
         public Text captionText
         {
@@ -328,161 +264,33 @@ namespace UnityEngine.UI
             set { m_Options = value ?? new List<OptionData>(); RefreshShownValue(); }
         }
 
-        public DropdownEvent onValueChanged
-        {
-            get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
-        }
-
-        /// <summary>Setting a different index updates the caption and fires onValueChanged.</summary>
-        public int value
-        {
-            get { return m_Value; }
-            set
-            {
-                int v = m_Options.Count == 0 ? 0 : Math.Clamp(value, 0, m_Options.Count - 1);
-                if (v == m_Value)
-                {
-                    return;
-                }
-                m_Value = v;
-                RefreshShownValue();
-                m_OnValueChanged.Invoke(v);
-            }
-        }
-
         public void RefreshShownValue()
         {
             if (m_CaptionText)
             {
-                m_CaptionText.text = m_Value >= 0 && m_Value < m_Options.Count ? m_Options[m_Value].text ?? "" : "";
+                m_CaptionText.text = m_Options.Count > 0 ? m_Options[0].text ?? "" : "";
             }
         }
 
         public void ClearOptions()
         {
             m_Options.Clear();
-            m_Value = 0;
             RefreshShownValue();
         }
 
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            Show();
-        }
-
-        /// <summary>
-        /// Copies the template as the list, makes one item per option through CreateItem (kept in
-        /// m_Items), then calls CreateBlocker.
-        /// </summary>
-        public void Show()
-        {
-            if (!IsActive() || !IsInteractable() || m_Dropdown != null)
-            {
-                return;
-            }
-            if (m_Template == null)
-            {
-                Debug.LogError("The dropdown template is not assigned.");
-                return;
-            }
-            Canvas rootCanvas = null;
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                rootCanvas = t.GetComponent<Canvas>() ?? rootCanvas;
-            }
-            m_Dropdown = CreateDropdownList(m_Template.gameObject);
-            m_Dropdown.name = "Dropdown List";
-            m_Dropdown.SetActive(true);
-            DropdownItem itemTemplate = m_Dropdown.GetComponentInChildren<DropdownItem>(true);
-            if (itemTemplate == null)
-            {
-                Debug.LogError("The dropdown template has no DropdownItem.");
-                return;
-            }
-            itemTemplate.gameObject.SetActive(true);
-            m_Items.Clear();
-            for (int i = 0; i < m_Options.Count; i++)
-            {
-                DropdownItem item = CreateItem(itemTemplate);
-                if (item == null)
-                {
-                    continue;
-                }
-                item.gameObject.SetActive(true);
-                item.gameObject.name = "Item " + i + ": " + m_Options[i].text;
-                if (item.text)
-                {
-                    item.text.text = m_Options[i].text;
-                }
-                if (item.image)
-                {
-                    item.image.sprite = m_Options[i].image;
-                }
-                if (item.toggle)
-                {
-                    item.toggle.isOn = i == m_Value;
-                    int index = i;
-                    Toggle toggle = item.toggle;
-                    toggle.onValueChanged.AddListener(on => OnSelectItem(index));
-                }
-                m_Items.Add(item);
-            }
-            itemTemplate.gameObject.SetActive(false);
-            m_Blocker = CreateBlocker(rootCanvas);
-        }
-
-        /// <summary>Removes the list: DestroyItem per item, then DestroyDropdownList and the blocker.</summary>
+        /// <summary>Removes the list's items through DestroyItem.</summary>
         public void Hide()
         {
-            if (m_Dropdown == null)
-            {
-                return;
-            }
             foreach (DropdownItem item in m_Items.ToArray())
             {
-                if (item != null)
-                {
-                    DestroyItem(item);
-                }
+                DestroyItem(item);
             }
             m_Items.Clear();
-            DestroyDropdownList(m_Dropdown);
-            m_Dropdown = null;
-            if (m_Blocker != null)
-            {
-                DestroyBlocker(m_Blocker);
-            }
-            m_Blocker = null;
         }
 
-        private void OnSelectItem(int index)
-        {
-            value = index;
-            Hide();
-        }
-
-        /// <summary>A full-screen button under the root canvas (or the scene root) that hides the list.</summary>
         protected virtual GameObject CreateBlocker(Canvas rootCanvas)
         {
-            var blocker = new GameObject("Blocker");
-            if (rootCanvas != null)
-            {
-                blocker.transform.SetParent(rootCanvas.transform, false);
-            }
-            ((RectTransform)blocker.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
-            blocker.AddComponent<Button>().onClick.AddListener(Hide);
-            return blocker;
-        }
-
-        protected virtual void DestroyBlocker(GameObject blocker)
-        {
-            Destroy(blocker);
-        }
-
-        protected virtual GameObject CreateDropdownList(GameObject template)
-        {
-            return Instantiate(template, template.transform.parent);
+            return null;
         }
 
         protected virtual void DestroyDropdownList(GameObject dropdownList)
@@ -492,7 +300,7 @@ namespace UnityEngine.UI
 
         protected virtual DropdownItem CreateItem(DropdownItem itemTemplate)
         {
-            return Instantiate(itemTemplate, itemTemplate.transform.parent);
+            return null;
         }
 
         protected virtual void DestroyItem(DropdownItem item)
