@@ -109,14 +109,13 @@ namespace Security.Server
 
             Map("GET", "/fh/open/getticket", r =>
             {
-                // Escaped once by the client; the query decoding may have undone that.
-                string cipher = r["cipher"].Contains('%') ? Uri.UnescapeDataString(r["cipher"]) : r["cipher"];
+                // Escaped once by the client; the query decoding gives the Base64 text back.
                 string plain;
                 try
                 {
                     var des = TripleDES.Create();
                     des.Key = Encoding.UTF8.GetBytes(Settings.des3Key);
-                    plain = Encoding.UTF8.GetString(des.DecryptEcb(Convert.FromBase64String(cipher.Replace(' ', '+')), PaddingMode.PKCS7));
+                    plain = Encoding.UTF8.GetString(des.DecryptEcb(Convert.FromBase64String(r["cipher"]), PaddingMode.PKCS7));
                 }
                 catch (Exception)
                 {

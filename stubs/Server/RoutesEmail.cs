@@ -131,10 +131,10 @@ namespace Security.Server
             });
         }
 
-        // The flow named by a flowId value (the e-mail calls send their own besides the common one).
+        // The flow named by the request's flowId (the e-mail calls send their own in place of the common one).
         private Flow FlowOf(Req r, string type)
         {
-            var flow = r.All("flowId").Select(id => m_Flows.GetValueOrDefault(id)).FirstOrDefault(f => f != null);
+            var flow = m_Flows.GetValueOrDefault(r["flowId"]);
             Check(flow != null, -3002, "This e-mail request has expired, please start again");
             Check(type == null || flow.Type == type, -3002, "This e-mail request does not fit this step");
             return flow;

@@ -10,7 +10,7 @@ using Microsoft.Extensions.Primitives;
 
 namespace Security.Server
 {
-    // settings.json beside the build output, or the path given to Start.
+    // settings.json beside the build output.
     public sealed class Settings
     {
         public Dictionary<string, AppSettings> apps = new();
@@ -30,7 +30,7 @@ namespace Security.Server
 
     public sealed class ProviderAccount
     {
-        public string id, name, email;
+        public string id;
     }
 
     public sealed class AreaSetting
@@ -60,10 +60,10 @@ namespace Security.Server
         public string BaseUrl { get; private set; }
         public Settings Settings { get; private set; }
 
-        public static StandInServer Start(string url = "http://127.0.0.1:5080", string settingsPath = null)
+        public static StandInServer Start(string url = "http://127.0.0.1:5080")
         {
             var server = new StandInServer();
-            string path = settingsPath ?? Path.Combine(AppContext.BaseDirectory, "settings.json");
+            string path = Path.Combine(AppContext.BaseDirectory, "settings.json");
             server.Settings = JsonSerializer.Deserialize<Settings>(File.ReadAllText(path), JsonOpts);
             var builder = WebApplication.CreateBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
             builder.Logging.ClearProviders();
@@ -126,9 +126,7 @@ namespace Security.Server
             public string Body = "";
             public List<KeyValuePair<string, StringValues>> Pairs;
 
-            public string this[string key] => All(key).FirstOrDefault() ?? "";
-
-            public IEnumerable<string> All(string key) => Pairs.Where(p => p.Key == key).SelectMany(p => p.Value);
+            public string this[string key] => Pairs.Where(p => p.Key == key).SelectMany(p => p.Value).FirstOrDefault() ?? "";
 
             public string Base => Http.Request.Scheme + "://" + Http.Request.Host;
 
