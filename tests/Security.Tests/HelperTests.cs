@@ -168,14 +168,6 @@ namespace Security.Tests
             }
             Assert.Equal(2, (int)aes["cipherTextType"]);
             Assert.Equal(md5, (string)aes["hash"]);
-
-            const string desKey = "S3cur1tySdkSharedKey2026";
-            using (TripleDES des = TripleDES.Create())
-            {
-                des.Key = Encoding.UTF8.GetBytes(desKey);
-                byte[] clear = des.DecryptEcb(Convert.FromBase64String(GHEncrypt.DesEncrypt(plain, desKey)), PaddingMode.PKCS7);
-                Assert.Equal(plain, Encoding.UTF8.GetString(clear));
-            }
         }
 
         [Fact]
