@@ -141,6 +141,10 @@ namespace CalvoRix
 				if (GHConfig.APP_CONFIGUR_INFO.qrCodeLogin && PlayerPrefs.GetInt(GHConfig.KEY_LAST_LOGIN_TYPE) == (int)FenreNixLoginType.QRCode)
 				{
 					m_LoginType = FenreNixLoginPageType.QR;
+					if (!GHConfig.APP_CONFIGUR_INFO.emailPwdLogin)
+					{
+						m_EmailLoginType = FenreNixEmailLoginType.VerCode;
+					}
 				}
 				else
 				{

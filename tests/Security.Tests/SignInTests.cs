@@ -40,6 +40,7 @@ namespace Security.Tests
         public void DialogFollowsTheLastSignInTypeAndTheConfig()
         {
             Server.Settings.apps[AppId].config["login_type"] = "10000100";
+            Server.Settings.apps[AppId].config["emailPwdLogin"] = false;
             PlayerPrefs.SetInt(GHConfig.KEY_LAST_LOGIN_TYPE, (int)FenreNixLoginType.QRCode);
             OpenDialog();
 
@@ -47,6 +48,11 @@ namespace Security.Tests
             Assert.Null(Find(Email.TrimEnd('/')));
             Assert.NotNull(Find(Dialog + "/MoreLoginType/GoogleBtn"));
             Assert.All(new[] { "Line", "Twitter", "Apple", "Facebook" }, p => Assert.Null(Find(Dialog + "/MoreLoginType/" + p + "Btn")));
+
+            // Password sign-in is off, so the e-mail page opens in code mode.
+            Click(Dialog + "/SwitchScanLoginTypePanel");
+            Assert.NotNull(Find(Email + "VerCode/VerCodeInput"));
+            Assert.Null(Find(Email + "Pwd"));
         }
 
         // Job 5
