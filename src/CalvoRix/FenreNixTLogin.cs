@@ -172,9 +172,12 @@ namespace CalvoRix
                     {
                         ret.ticket = ticket;
                     }
-                    // Requires a cached login result; if the key is absent, ret.ticket is null and
-                    // the cached ticket is overwritten with null.
-                    m_CurrentLoginRet.ticket = ret.ticket;
+                    // Updates the cached login result, if any; if the key is absent, ret.ticket is
+                    // null and the cached ticket is overwritten with null.
+                    if (m_CurrentLoginRet != null)
+                    {
+                        m_CurrentLoginRet.ticket = ret.ticket;
+                    }
                 }
                 m_LoginRetEvent?.Invoke(ret);
             });

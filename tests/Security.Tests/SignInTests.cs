@@ -405,6 +405,15 @@ namespace Security.Tests
             Assert.False(string.IsNullOrEmpty(ret.ticket));
             Assert.NotEqual(first, ret.ticket);
             Assert.Equal(ret.ticket, FenreNixTLogin.GetLoginRet().ticket);
+
+            // A ticket that arrives after Logout is still reported.
+            FenreNixTLoginRet late = Await<FenreNixTLoginRet>(FenreNixTMethodNameID.LOGIN_GET_TICKET, () =>
+            {
+                FenreNixTLogin.GetNewLoginTicket();
+                FenreNixTLogin.Logout();
+            });
+            Assert.Equal(0, late.RetCode);
+            Assert.Null(FenreNixTLogin.GetLoginRet());
         }
 
         private void OpenDialog()
