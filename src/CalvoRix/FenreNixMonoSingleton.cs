@@ -13,7 +13,7 @@ namespace CalvoRix
         {
             get
             {
-                // After any instance is destroyed, Instance returns null so no new object is
+                // After the instance is destroyed, Instance returns null so no new object is
                 // created during shutdown.
                 if (m_IsQuit)
                 {
@@ -56,7 +56,10 @@ namespace CalvoRix
 
         protected virtual void OnDestroy()
         {
-            m_IsQuit = true;
+            if (this == _instance)
+            {
+                m_IsQuit = true;
+            }
         }
     }
 }

@@ -59,6 +59,11 @@ namespace Security.Tests
             FenreNixT.SetLanguage("xx");
             Assert.Equal("en", GHConfig.CURRENT_LANGUAGE);
             Assert.Equal("Register", L("GH_register"));
+
+            // A second copy of the strings' singleton removes itself and leaves the first in use.
+            new GameObject("Copy").AddComponent<GHLocalizationUtil>();
+            PlayerLoop.Step(1);
+            Assert.Equal("Register", L("GH_register"));
         }
 
         [Fact]
