@@ -61,12 +61,13 @@ namespace CalvoRix
         {
             GHServerApi.CheckOrderStatus(orderId, (err, data) =>
             {
-                // Only status 1 counts as paid; MGCallback must be set or the invoke throws.
-                if (err.code == 0 && data.status == 1)
+                // Status 1 (paid) and 4 (shipped) count as paid; MGCallback must be set or the
+                // invoke throws.
+                if (err.code == 0 && (data.status == 1 || data.status == 4))
                 {
                     MGCallback.Invoke(0, GHLocalizationUtil.GetLocalizedString("GH_pay_success"), new Dictionary<string, string>());
                 }
-                else if (err.code == 0 && data.status != 1)
+                else if (err.code == 0 && data.status != 1 && data.status != 4)
                 {
                     // Prefers the server's status message and falls back to the error text when it
                     // is empty.

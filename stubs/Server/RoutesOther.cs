@@ -17,7 +17,7 @@ namespace Security.Server
         {
             public string Id, UserId, LogId;
             public ProductSetting Product;
-            public bool Paid;
+            public int Status = 2;
         }
 
         // Status numbers are FenreNixQRCodeStatus: 0 NoScanned, 1 Scanned, 2 Logined, 3 Expire.
@@ -48,7 +48,7 @@ namespace Security.Server
                 {
                     return Results.NotFound();
                 }
-                return Html("Payment", FormattableString.Invariant($"<h1>Order {order.Id}</h1><p>{WebUtility.HtmlEncode(order.Product.item_name)}: {order.Product.money}</p><p>{(order.Paid ? "Paid" : "Not paid yet")}</p>"));
+                return Html("Payment", FormattableString.Invariant($"<h1>Order {order.Id}</h1><p>{WebUtility.HtmlEncode(order.Product.item_name)}: {order.Product.money}</p><p>{(order.Status == 2 ? "Not paid yet" : "Paid")}</p>"));
             });
 
             Map("POST", "/pay/orderStatusQuery", r =>
@@ -59,7 +59,7 @@ namespace Security.Server
                 Check(order.UserId == session.UserId, -6003, "This order belongs to another account");
                 return new
                 {
-                    result = 0, status = order.Paid ? 1 : 2, message = order.Paid ? "Paid" : "The order has not been paid",
+                    result = 0, status = order.Status, message = order.Status == 2 ? "The order has not been paid" : "Paid",
                     productid = order.Product.product_code, logid = order.LogId, deviceid = "",
                 };
             });

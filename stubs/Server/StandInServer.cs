@@ -87,8 +87,8 @@ namespace Security.Server
         // The events received by /report/ge/app, oldest first.
         public IReadOnlyList<JsonObject> Events => Locked(() => m_Events.ToList());
 
-        // The only way an order becomes paid.
-        public bool MarkPaid(string orderId) => Locked(() => m_Orders.TryGetValue(orderId ?? "", out var order) && (order.Paid = true));
+        // The only way an order becomes paid (status 1) or shipped (status 4).
+        public bool MarkPaid(string orderId, int status = 1) => Locked(() => m_Orders.TryGetValue(orderId ?? "", out var order) && (order.Status = status) > 0);
 
         // The area and group recorded by /fh/basic/loginarea for that user, or null.
         public (string area, string group)? LoginArea(string userid) =>

@@ -156,14 +156,17 @@ namespace Security.Tests
         }
 
         [Fact]
-        public void PaySucceedsForAnOrderMarkedPaid()
+        public void PaySucceedsForAnOrderMarkedPaidOrShipped()
         {
             Init();
             SignUp(Address);
-            Assert.True(Server.MarkPaid(OpenPayPage()));
-            FenreNixTBaseRet ret = Await<FenreNixTBaseRet>(FenreNixTMethodNameID.PAY_WEB_PAY, () => Click(PayPage + "/GHCloseWebShow"));
-            Assert.Equal(0, ret.RetCode);
-            Assert.Equal(L("GH_pay_success"), ret.RetMsg);
+            foreach (int status in new[] { 1, 4 })
+            {
+                Assert.True(Server.MarkPaid(OpenPayPage(), status));
+                FenreNixTBaseRet ret = Await<FenreNixTBaseRet>(FenreNixTMethodNameID.PAY_WEB_PAY, () => Click(PayPage + "/GHCloseWebShow"));
+                Assert.Equal(0, ret.RetCode);
+                Assert.Equal(L("GH_pay_success"), ret.RetMsg);
+            }
         }
 
         [Fact]
