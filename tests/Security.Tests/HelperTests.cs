@@ -122,6 +122,13 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void CurrentTimeIsUnixMilliseconds()
+        {
+            long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            Assert.InRange(FenreNixUtils.GetCurrentTimeLong(), now - 1000, now + 1000);
+        }
+
+        [Fact]
         public void PhoneStringsSplitAndJoin()
         {
             Assert.Equal("13800000000", PhoneStrUtil.getPhone("+86", "13800000000"));
