@@ -106,7 +106,7 @@ namespace CalvoRix
                    ", wegame_clientid='" + wegame_clientid + '\'' +
                    ", wegame_appid='" + wegame_appid + '\'' +
                    ", wegame_companyId='" + wegame_companyId + '\'' +
-                   ", login_button='" + login_button.Length + '\'' +
+                   ", login_button='" + login_button?.Length + '\'' +
                    '}';
         }
     }

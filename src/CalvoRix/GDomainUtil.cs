@@ -12,7 +12,7 @@ namespace CalvoRix
                 return mGDomain;
             }
          
-            mGDomain = PlayerPrefs.GetString(GHConfig.KEY_AGREEMENT_CONTENT_ALL, "https://abroad-sin.example");
+            mGDomain = PlayerPrefs.GetString(GHConfig.KEY_G_INTERNATIONAL_DOMAIN, "https://abroad-sin.example");
 
             return mGDomain;
         }
