@@ -47,6 +47,7 @@ public class GHHomeLogin : MonoBehaviour
 
     private string TAG = "GHHomeLogin";
     private string mCurrentCodeKye;
+    private Texture2D mQRTexture;
     private bool mShowRecentUI = true;
     private bool mIsPwdLogin = false;
     private const int MAX_SMS_TIME = 60;
@@ -183,6 +184,7 @@ public class GHHomeLogin : MonoBehaviour
         // offers e-mail.
         mLoginTypeIcon.sprite = Resources.Load("FenrenixInternationalUnity/ghomeres/ghdiann", typeof(Sprite)) as Sprite;
         mLoginTypeFloatTip.GetComponentInChildren<Text>().text = "邮箱登录";
+        RefreshQRCode();
     }
 
     public void GoLogin()
@@ -351,6 +353,11 @@ public class GHHomeLogin : MonoBehaviour
                 string codeData = resp.picData.Substring(index + 7);
                 byte[] curCodeBytes = System.Convert.FromBase64String(codeData);
                 texture.LoadImage(curCodeBytes);
+                if (mQRTexture != null)
+                {
+                    Destroy(mQRTexture);
+                }
+                mQRTexture = texture;
                 mQRCode.texture = texture;
 
                 QRShowManager.LoopLoginQRCode(resp.codeKey,
@@ -533,9 +540,10 @@ public class GHHomeLogin : MonoBehaviour
     private void OnDestroy()
     {
         Debug.Log(TAG + " OnDestroy");
-        // The polling manager lives on its own GameObject, so the loop must be stopped here or it
-        // outlives the screen.
+        // The polling manager lives on its own GameObject, so the loop is stopped and the object
+        // destroyed here, or they outlive the screen.
         QRShowManager.EndLoop();
+        Destroy(QRShowManager.gameObject);
     }
 
     /// <summary>
