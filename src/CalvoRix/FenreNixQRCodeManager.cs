@@ -44,6 +44,8 @@ namespace CalvoRix
         /// overwriting the current status. The list only grows.
         /// </summary>
         private List<string> m_DisabledCodeKeys = new List<string>();
+        // The sprite of the code shown last; destroyed with its texture when the next one loads.
+        private Sprite m_QRCodeSprite;
 
         void OnDestroy() {
             m_HasEnable = false;
@@ -119,6 +121,12 @@ namespace CalvoRix
             // placeholder.
             returnTexture.LoadImage(imageBytes);
             Sprite imageSprite = Sprite.Create(returnTexture, new Rect(0, 0, returnTexture.width, returnTexture.height), new Vector2(0.5f, 0.5f), 100);
+            if (m_QRCodeSprite != null)
+            {
+                Destroy(m_QRCodeSprite.texture);
+                Destroy(m_QRCodeSprite);
+            }
+            m_QRCodeSprite = imageSprite;
             QRCodeImage.sprite = imageSprite;
         }
 

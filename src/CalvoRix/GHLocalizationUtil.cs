@@ -89,7 +89,7 @@ namespace CalvoRix
             string[] lines = Regex.Split(jsonTxt.text, "\n|\r|\r\n");
             foreach (string l in lines)
             {
-                string[] kv = Regex.Split(l, "=");
+                string[] kv = l.Split(new[] { '=' }, 2);
 
                 if (kv.Length > 1)
                 {

@@ -53,7 +53,7 @@ namespace ObveTix
 
             yield return uwr.SendWebRequest();
             // The upload buffer is released once the send completes; the download handler stays
-            // alive so its text can still be read below.
+            // alive so its text can still be read below, and the request is disposed last.
             uwr.uploadHandler.Dispose();
             GHDebug.Log($"Log Status Code: " + uwr.responseCode);
 
@@ -67,6 +67,7 @@ namespace ObveTix
             {
                 GHDebug.Log(urlStr + ", UploadManager postStr: " + postStr + ", response: " + uwr.downloadHandler.text);
             }
+            uwr.Dispose();
         }
     }
 
