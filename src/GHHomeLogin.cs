@@ -30,7 +30,7 @@ public class GHHomeLogin : MonoBehaviour
     private GameObject mPwdInput;
     private GameObject mCodeInput;
 
-    private Button mSmdGetCodeBt;
+    private Button mSmsGetCodeBt;
     private Text mCodeTimeText;
     private Text mSwitchText;
 
@@ -46,7 +46,7 @@ public class GHHomeLogin : MonoBehaviour
     private Button enterGameBt;
 
     private string TAG = "GHHomeLogin";
-    private string mCurrentCodeKye;
+    private string mCurrentCodeKey;
     private Texture2D mQRTexture;
     private bool mShowRecentUI = true;
     private bool mIsPwdLogin = false;
@@ -136,7 +136,7 @@ public class GHHomeLogin : MonoBehaviour
         mPwdInput = GameObject.Find("GHPwd");
         mCodeInput = GameObject.Find("GHCode");
         mSwitchText = GameObject.Find("GHSwitchLogin/Text").GetComponent<Text>();
-        mSmdGetCodeBt = GameObject.Find("GHGetCode").GetComponent<Button>();
+        mSmsGetCodeBt = GameObject.Find("GHGetCode").GetComponent<Button>();
         mCodeTimeText = GameObject.Find("GHGetCode/Text").GetComponent<Text>();
 
         mPhoneIF = GameObject.Find("GHTelephone").GetComponent<InputField>();
@@ -163,8 +163,8 @@ public class GHHomeLogin : MonoBehaviour
         mRecentUI.SetActive(mShowRecentUI);
         mInputUI.SetActive(!mShowRecentUI);
 
-        InputField[] smsFiels = { this.mPhoneIF, this.mCodeIF };
-        FenreNixUtils.ButtonEnableWithText(smsFiels, enterGameBt);
+        InputField[] smsFields = { this.mPhoneIF, this.mCodeIF };
+        FenreNixUtils.ButtonEnableWithText(smsFields, enterGameBt);
 
         // Runs last, overriding the recent/input visibility set just above: the input UI with the
         // QR panel is always shown first.
@@ -323,15 +323,15 @@ public class GHHomeLogin : MonoBehaviour
             }
             else
             {
-                if(FenreNixUtils.IsStrEmpty(mCurrentCodeKye) == false
-                    && GHQRShowManager.GetCodeKeyEnable().ContainsKey(mCurrentCodeKye) == true)
+                if(FenreNixUtils.IsStrEmpty(mCurrentCodeKey) == false
+                    && GHQRShowManager.GetCodeKeyEnable().ContainsKey(mCurrentCodeKey) == true)
                 {
                     // Only the newest code key stays enabled, so results for an older code can be
                     // told apart by the manager.
-                    GHQRShowManager.GetCodeKeyEnable().Remove(mCurrentCodeKye);
+                    GHQRShowManager.GetCodeKeyEnable().Remove(mCurrentCodeKey);
                 }
 
-                mCurrentCodeKye = resp.codeKey;
+                mCurrentCodeKey = resp.codeKey;
 
                 GHQRShowManager.GetCodeKeyEnable().Add(resp.codeKey, true);
                 if (isRefreshButton == true)
@@ -431,7 +431,7 @@ public class GHHomeLogin : MonoBehaviour
         {
             CancelInvoke();
             mCodeTimeText.text = "发送验证码";
-            mSmdGetCodeBt.enabled = true;
+            mSmsGetCodeBt.enabled = true;
         }
 
 
@@ -462,12 +462,12 @@ public class GHHomeLogin : MonoBehaviour
             mPwdInput.SetActive(true);
             mCodeInput.SetActive(true);
 
-            InputField[] smsFiels = { this.mPhoneIF, this.mCodeIF };
+            InputField[] smsFields = { this.mPhoneIF, this.mCodeIF };
             // Unbinds the SMS fields from any button before binding the password fields to the
             // enter button, so only one field set controls it.
-            FenreNixUtils.ButtonEnableWithText(smsFiels, null);
-            InputField[] passwordFiels = { this.mPhoneIF, this.mPwdIF };
-            FenreNixUtils.ButtonEnableWithText(passwordFiels, enterGameBt);
+            FenreNixUtils.ButtonEnableWithText(smsFields, null);
+            InputField[] passwordFields = { this.mPhoneIF, this.mPwdIF };
+            FenreNixUtils.ButtonEnableWithText(passwordFields, enterGameBt);
 
             this.mIsPwdLogin = true;
             mPwdInput.SetActive(true);
@@ -480,10 +480,10 @@ public class GHHomeLogin : MonoBehaviour
             mPwdInput.SetActive(true);
             mCodeInput.SetActive(true);
 
-            InputField[] smsFiels = { this.mPhoneIF, this.mPwdIF };
-            FenreNixUtils.ButtonEnableWithText(smsFiels, null);
-            InputField[] smsButtons = { this.mPhoneIF, this.mCodeIF };
-            FenreNixUtils.ButtonEnableWithText(smsButtons, enterGameBt);
+            InputField[] passwordFields = { this.mPhoneIF, this.mPwdIF };
+            FenreNixUtils.ButtonEnableWithText(passwordFields, null);
+            InputField[] smsFields = { this.mPhoneIF, this.mCodeIF };
+            FenreNixUtils.ButtonEnableWithText(smsFields, enterGameBt);
 
             this.mIsPwdLogin = false;
             mPwdInput.SetActive(false);

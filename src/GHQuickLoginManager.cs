@@ -39,11 +39,11 @@ public class GHQuickLoginManager
         return data.accounts;
     }
 
-    public void SetAccounts(List<GHQuickLoginAccount> accouts)
+    public void SetAccounts(List<GHQuickLoginAccount> accounts)
     {
         GHQuickLoginData data = new GHQuickLoginData()
         {
-            accounts = accouts
+            accounts = accounts
         };
         string json = JsonUtility.ToJson(data);
         // This key must match the one read in GetAccounts, or saved accounts are lost.

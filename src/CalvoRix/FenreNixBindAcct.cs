@@ -47,7 +47,7 @@ namespace CalvoRix
         /// </summary>
         public void GoogleBind()
         {
-            ShowThirdBindDig(FenreNixLoginType.Google);
+            ShowThirdBindDlg(FenreNixLoginType.Google);
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace CalvoRix
         /// </summary>
         public void AppleBind()
         {
-            ShowThirdBindDig(FenreNixLoginType.Apple);
+            ShowThirdBindDlg(FenreNixLoginType.Apple);
         }
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace CalvoRix
         /// </summary>
         public void FacebookBind()
         {
-            ShowThirdBindDig(FenreNixLoginType.Facebook);
+            ShowThirdBindDlg(FenreNixLoginType.Facebook);
         }
 
         /// <summary>
@@ -72,7 +72,7 @@ namespace CalvoRix
         public void TwitterBind()
         {
 
-            ShowThirdBindDig(FenreNixLoginType.Twitter);
+            ShowThirdBindDlg(FenreNixLoginType.Twitter);
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace CalvoRix
         /// </summary>
         public void LineBind()
         {
-            ShowThirdBindDig(FenreNixLoginType.Line);
+            ShowThirdBindDlg(FenreNixLoginType.Line);
         }
 
         public void EmailBind()
@@ -90,12 +90,12 @@ namespace CalvoRix
 
         private void ShowEmailBindDialog()
         {
-            Object resPrefb = Resources.Load("FenrenixInternationalUnity/ghomeprefab/FenreNixEmailBindDialog", typeof(GameObject));
-            GameObject prefebGameObject = Instantiate(resPrefb as GameObject);
+            Object dialogPrefab = Resources.Load("FenrenixInternationalUnity/ghomeprefab/FenreNixEmailBindDialog", typeof(GameObject));
+            GameObject dialogObject = Instantiate(dialogPrefab as GameObject);
             // Passing false keeps the prefab's own local layout under the scene object named
             // "Canvas".
-            prefebGameObject.transform.SetParent(GameObject.Find("Canvas").transform, false);
-            var acctBindManager = prefebGameObject.GetComponent<GHEmailAcctBind>();
+            dialogObject.transform.SetParent(GameObject.Find("Canvas").transform, false);
+            var acctBindManager = dialogObject.GetComponent<GHEmailAcctBind>();
             acctBindManager.Callback = (code, msg, response) =>
             {
                 // Same rule as the web dialog: only code 0 is reported and closes the panel, and
@@ -112,18 +112,18 @@ namespace CalvoRix
             };
         }
 
-        private void ShowThirdBindDig(FenreNixLoginType bindType)
+        private void ShowThirdBindDlg(FenreNixLoginType bindType)
         {
 
             Object res = Resources.Load("FenrenixInternationalUnity/ghomeprefab/FenreNixWebLogin", typeof(GameObject));
-            GameObject gameObject = Instantiate(res as GameObject);
-            gameObject.transform.SetParent(GameObject.Find("Canvas").transform, false);
-            var webLoginManger = gameObject.GetComponent<FenreNixWebLoginManager>();
+            GameObject webLoginObject = Instantiate(res as GameObject);
+            webLoginObject.transform.SetParent(GameObject.Find("Canvas").transform, false);
+            var webLoginManager = webLoginObject.GetComponent<FenreNixWebLoginManager>();
             // Both fields are set before the callback, so the web dialog opens in bind mode for
             // the chosen provider.
-            webLoginManger.LoginType = bindType;
-            webLoginManger.ManagerActionType = FenreNixWebManagerActionType.Bind;
-            webLoginManger.Callback = (code, msg, response) =>
+            webLoginManager.LoginType = bindType;
+            webLoginManager.ManagerActionType = FenreNixWebManagerActionType.Bind;
+            webLoginManager.Callback = (code, msg, response) =>
             {
                 // Only a successful bind (code 0) is passed on and closes the panel; on failure
                 // the message is toasted and the panel stays open so the player can pick a

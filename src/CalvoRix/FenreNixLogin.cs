@@ -29,7 +29,7 @@ namespace CalvoRix
 			Pwd,//邮箱密码
 			VerCode,//邮箱验证码
 		}
-		private FenreNixLoginPageType m_LoginType = FenreNixLoginPageType.Unkonwn;
+		private FenreNixLoginPageType m_LoginPageType = FenreNixLoginPageType.Unkonwn;
 		private FenreNixEmailLoginType m_EmailLoginType = FenreNixEmailLoginType.Pwd;
 
 		private bool m_IsSendSms = false;
@@ -101,7 +101,7 @@ namespace CalvoRix
 		void Start()
 		{
 			InitData();
-			// Order matters here. InitData sets m_LoginType and may shrink m_BgHeight,
+			// Order matters here. InitData sets m_LoginPageType and may shrink m_BgHeight,
 			// SetupLoginPageUI reads both values, and SetupThirdLoginTypeUI sizes the background
 			// last from the final m_BgHeight.
 			SetupLoginPageUI();
@@ -128,11 +128,11 @@ namespace CalvoRix
 			{
 				if (GHConfig.APP_CONFIGUR_INFO.qrCodeLogin)
 				{
-					m_LoginType = FenreNixLoginPageType.QR;
+					m_LoginPageType = FenreNixLoginPageType.QR;
 				}
 				else
 				{
-					m_LoginType = FenreNixLoginPageType.Unkonwn;
+					m_LoginPageType = FenreNixLoginPageType.Unkonwn;
 				}
 			}
 			else
@@ -140,7 +140,7 @@ namespace CalvoRix
 				//是否支持二维码登录 并且 上次登录类型是二维码
 				if (GHConfig.APP_CONFIGUR_INFO.qrCodeLogin && PlayerPrefs.GetInt(GHConfig.KEY_LAST_LOGIN_TYPE) == (int)FenreNixLoginType.QRCode)
 				{
-					m_LoginType = FenreNixLoginPageType.QR;
+					m_LoginPageType = FenreNixLoginPageType.QR;
 					if (!GHConfig.APP_CONFIGUR_INFO.emailPwdLogin)
 					{
 						m_EmailLoginType = FenreNixEmailLoginType.VerCode;
@@ -148,7 +148,7 @@ namespace CalvoRix
 				}
 				else
 				{
-					m_LoginType = FenreNixLoginPageType.Email;
+					m_LoginPageType = FenreNixLoginPageType.Email;
 					//密码登录
 					if (GHConfig.APP_CONFIGUR_INFO.emailPwdLogin)
 					{
@@ -163,7 +163,7 @@ namespace CalvoRix
 				}
 			}
 
-			GHDebug.Log("FenreNixLoginPageType ====  " + m_LoginType);
+			GHDebug.Log("FenreNixLoginPageType ====  " + m_LoginPageType);
 
 			//如果不支持二维码登录，隐藏切换登录方式
 			if (!GHConfig.APP_CONFIGUR_INFO.qrCodeLogin || !isEmailAndQRLogin)
@@ -209,7 +209,7 @@ namespace CalvoRix
 
 		public void SwitchQRCodeOrEmailLogin()
 		{
-			if (m_LoginType == FenreNixLoginPageType.Email)
+			if (m_LoginPageType == FenreNixLoginPageType.Email)
 			{
 				// The terms check only applies when going from email to QR. Switching back to
 				// email is always allowed.
@@ -219,18 +219,18 @@ namespace CalvoRix
 					return;
 				}
 
-				m_LoginType = FenreNixLoginPageType.QR;
+				m_LoginPageType = FenreNixLoginPageType.QR;
 			}
 			else
 			{
-				m_LoginType = FenreNixLoginPageType.Email;
+				m_LoginPageType = FenreNixLoginPageType.Email;
 			}
 			SetupLoginPageUI();
 		}
 
 		private void SetupLoginPageUI()
 		{
-			if (m_LoginType == FenreNixLoginPageType.Unkonwn)
+			if (m_LoginPageType == FenreNixLoginPageType.Unkonwn)
 			{
 				//隐藏登录方式切换
 				SwitchScanLoginTypePanelObject.SetActive(false);
@@ -249,7 +249,7 @@ namespace CalvoRix
 				RectTransform bgRect = base.gameObject.transform.GetComponent<RectTransform>();
 				bgRect.sizeDelta = new Vector2(m_BgWidth, m_BgHeight);
 			}
-			else if (m_LoginType == FenreNixLoginPageType.Email)
+			else if (m_LoginPageType == FenreNixLoginPageType.Email)
 			{
 				EmailLoginBgPanelObject.SetActive(true);
 				QRCodeManager.gameObject.SetActive(false);
@@ -776,30 +776,30 @@ namespace CalvoRix
 
 		public void GoogleLogin()
 		{
-			ShowThirdLoginDig(FenreNixLoginType.Google);
+			ShowThirdLoginDlg(FenreNixLoginType.Google);
 		}
 
 		public void AppleLogin()
 		{
-			ShowThirdLoginDig(FenreNixLoginType.Apple);
+			ShowThirdLoginDlg(FenreNixLoginType.Apple);
 		}
 
 		public void FacebookLogin()
 		{
-			ShowThirdLoginDig(FenreNixLoginType.Facebook);
+			ShowThirdLoginDlg(FenreNixLoginType.Facebook);
 		}
 
 		public void TwitterLogin()
 		{
-			ShowThirdLoginDig(FenreNixLoginType.Twitter);
+			ShowThirdLoginDlg(FenreNixLoginType.Twitter);
 		}
 
 		public void LineLogin()
 		{
-			ShowThirdLoginDig(FenreNixLoginType.Line);
+			ShowThirdLoginDlg(FenreNixLoginType.Line);
 		}
 
-		private void ShowThirdLoginDig(FenreNixLoginType loginType)
+		private void ShowThirdLoginDlg(FenreNixLoginType loginType)
 		{
 			if (!AgreementToggle.isOn)
 			{
@@ -875,7 +875,7 @@ namespace CalvoRix
 		{
 			// Tab moves focus between the account field and whichever second field the current
 			// email mode shows. Other pages ignore Tab.
-			if (m_LoginType != FenreNixLoginPageType.Email) return;
+			if (m_LoginPageType != FenreNixLoginPageType.Email) return;
 			if (Input.GetKeyDown(KeyCode.Tab))
 			{
 				if (AccountInput.isFocused)

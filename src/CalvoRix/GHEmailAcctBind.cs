@@ -62,15 +62,15 @@ namespace CalvoRix
                 return;
             }
 
-            var vertifyCode = VerCodeInput.text;
+            var verifyCode = VerCodeInput.text;
 
-            if (string.IsNullOrEmpty(vertifyCode))
+            if (string.IsNullOrEmpty(verifyCode))
             {
                 FenreNixUtils.ShowToastUI(GHLocalizationUtil.GetLocalizedString("GH_input_correct_code"));
             }
             else
             {
-                VerCodeLogin(account, vertifyCode, m_FlowId);
+                VerCodeLogin(account, verifyCode, m_FlowId);
             }
         }
 

@@ -159,10 +159,10 @@ namespace CalvoRix
                      {
                          GameObject webShowCanvas = CreateUGuiDialog(Resources.Load("FenrenixInternationalUnity/ghomeprefab/GHPayPage", typeof(GameObject)) as GameObject);
                          GHPayPage ghpayPage = webShowCanvas.GetComponent<GHPayPage>();
-                         ghpayPage.MGCallback = gCallback;
+                         ghpayPage.Callback = gCallback;
                          // The status check uses the order id returned by the server, not the
                          // caller's traceno.
-                         ghpayPage.MOrderIdForCheckStatus = data.orderId;
+                         ghpayPage.OrderIdForCheckStatus = data.orderId;
                          ghpayPage.SetWebUrl(data.paymentUrl);
                      }
                      else
@@ -217,7 +217,7 @@ namespace CalvoRix
         #region ticket-----------------------------------------------------------------------------------
         public void GGetTicket(GCallback gCallback)
         {
-            GHServerApi.GetTickt((err, data) =>
+            GHServerApi.GetTicket((err, data) =>
             {
                 // The ticket defaults to an empty string, so the "ticket" key is always present,
                 // even when err reports a failure.

@@ -12,11 +12,11 @@ namespace CalvoRix
     /// </summary>
     public class GHPayPage : MonoBehaviour
     {
-        public GCallback MGCallback { get; set; } = null;
+        public GCallback Callback { get; set; } = null;
 
         string mUrl;
 
-        public string MOrderIdForCheckStatus { get; set; }
+        public string OrderIdForCheckStatus { get; set; }
         // Start is called before the first frame update
         void Start()
         {
@@ -44,9 +44,9 @@ namespace CalvoRix
         /// </summary>
         public void ClickClose()
         {
-            // The order status is queried on close, and the result goes to MGCallback after this
+            // The order status is queried on close, and the result goes to Callback after this
             // page is gone.
-            CheckOrderStatus(MOrderIdForCheckStatus);
+            CheckOrderStatus(OrderIdForCheckStatus);
             Destroy(this.gameObject);
         }
         /// <summary>
@@ -61,21 +61,21 @@ namespace CalvoRix
         {
             GHServerApi.CheckOrderStatus(orderId, (err, data) =>
             {
-                // Status 1 (paid) and 4 (shipped) count as paid; MGCallback must be set or the
+                // Status 1 (paid) and 4 (shipped) count as paid; Callback must be set or the
                 // invoke throws.
                 if (err.code == 0 && (data.status == 1 || data.status == 4))
                 {
-                    MGCallback.Invoke(0, GHLocalizationUtil.GetLocalizedString("GH_pay_success"), new Dictionary<string, string>());
+                    Callback.Invoke(0, GHLocalizationUtil.GetLocalizedString("GH_pay_success"), new Dictionary<string, string>());
                 }
                 else if (err.code == 0 && data.status != 1 && data.status != 4)
                 {
                     // Prefers the server's status message and falls back to the error text when it
                     // is empty.
-                    MGCallback.Invoke((int)FenrenixReturnCode.createOrderMaterialBuyFailed, FenreNixUtils.IsStrEmpty(data?.message) ? err.msg : data?.message, new Dictionary<string, string>());
+                    Callback.Invoke((int)FenrenixReturnCode.createOrderMaterialBuyFailed, FenreNixUtils.IsStrEmpty(data?.message) ? err.msg : data?.message, new Dictionary<string, string>());
                 }
                 else
                 {
-                    MGCallback.Invoke((int)err.code, FenreNixUtils.IsStrEmpty(data?.message) ? err.msg : data?.message, new Dictionary<string, string>());
+                    Callback.Invoke((int)err.code, FenreNixUtils.IsStrEmpty(data?.message) ? err.msg : data?.message, new Dictionary<string, string>());
                 }
             });
         }

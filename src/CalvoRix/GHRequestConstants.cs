@@ -97,7 +97,7 @@ namespace CalvoRix
                                                      + "&appId=" + GHConfig.APP_ID;
         }
 
-        public static string GetEmailReigsterWebUrl()
+        public static string GetEmailRegisterWebUrl()
         {
             return GH_INTERNATIONAL_WEB_LOGIN_DOMAIN + "/login?platform=3&action=webRegister&lang=" + GHConfig.CURRENT_LANGUAGE
                                                      + "&appId=" + GHConfig.APP_ID;

@@ -209,7 +209,7 @@ namespace CalvoRix {
         /// 获取游戏服务器Ticket
         /// </summary>
         /// <param name="actionResult"></param>
-        public static void GetTickt(Action<GHError, GetTicketResponse> actionResult)
+        public static void GetTicket(Action<GHError, GetTicketResponse> actionResult)
         {
             GHDebug.Log("call GHServerApi GetTicketInternational");
             
