@@ -32,7 +32,7 @@ public class BaseFlowMonobehaviour : MonoBehaviour
     {
         Debug.Log("点击关闭按钮");
         if (callback != null)
-            callback(1, "用户取消");
+            callback(FenreNixTError.CODE_CANCEL, "用户取消");
         Destroy(gameObject);
     }
 
@@ -41,7 +41,7 @@ public class BaseFlowMonobehaviour : MonoBehaviour
     {
         Debug.Log("点击后退按钮");
         if (callback != null)
-            callback(1, "用户取消");
+            callback(FenreNixTError.CODE_CANCEL, "用户取消");
         Destroy(gameObject);
     }
 

@@ -48,7 +48,7 @@ public class FenreNixLog
         // together with the log server's expectations.
         commonParam.Add(GLogKey.platform, 4);
         commonParam.Add(GLogKey.product_id, "gInternationalUnityPCSdk");
-        commonParam.Add(GLogKey.sdk_version, "2.2.5.0");
+        commonParam.Add(GLogKey.sdk_version, GHConfig.GH_VERSION);
         commonParam.Add(GLogKey.app_trace_id, GHClient.app_trace_id());
         commonParam.Add(GLogKey.app_trace_id_set_time, GHClient.app_trace_id_set_time());
         commonParam.Add(GLogKey.app_run_start_id, GHClient.app_run_start_id());

@@ -144,7 +144,7 @@ public class GHHomeLogin : MonoBehaviour
         mPwdIF = GameObject.Find("GHPwdInput").GetComponent<InputField>();
 
         mVersionText = GameObject.Find("GHVersion").GetComponent<Text>();
-        mVersionText.text = "2.2.5.0";
+        mVersionText.text = GHConfig.GH_VERSION;
         enterGameBt = GameObject.Find("GHEnter").GetComponent<Button>();
 
         string itemName = "+86";

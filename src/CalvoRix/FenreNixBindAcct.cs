@@ -161,7 +161,7 @@ namespace CalvoRix
         {
             // Cancelling is reported as code 1 with a localized message and null data, so callers
             // must not read the data when the code is non-zero.
-            HandleBindAcctResult(1, GHLocalizationUtil.GetLocalizedString("GH_cancel_bind"), null);
+            HandleBindAcctResult(FenreNixTError.CODE_CANCEL, GHLocalizationUtil.GetLocalizedString("GH_cancel_bind"), null);
         }
     }
 }

@@ -868,7 +868,7 @@ namespace CalvoRix
 		public void ClosePage()
 		{
 			// Code 1 with a null response means the user cancelled.
-			HandleLoginResult(1, GHLocalizationUtil.GetLocalizedString("GH_cancel_login"), null, FenreNixLoginType.Unknown);
+			HandleLoginResult(FenreNixTError.CODE_CANCEL, GHLocalizationUtil.GetLocalizedString("GH_cancel_login"), null, FenreNixLoginType.Unknown);
 		}
 
 		void GetTabDown()

@@ -145,7 +145,7 @@ namespace CalvoRix
         /// <returns></returns>
         public static string calvorix_version()
         {
-            return "2.2.5.0";
+            return GHConfig.GH_VERSION;
         }
 
         /// <summary>

@@ -176,7 +176,7 @@ namespace CalvoRix
             }
             else
             {
-                HandleResult(1, "canceled", null);
+                HandleResult(FenreNixTError.CODE_CANCEL, "canceled", null);
             }
         }
 

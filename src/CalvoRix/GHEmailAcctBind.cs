@@ -88,13 +88,13 @@ namespace CalvoRix
             {
                 SureBtn.interactable = true;
 
-                // Error 6 and -4100605 keep the page open so the user can retry, likely an input
-                // error; any other error closes the page.
+                // A network error and an e-mail already in use keep the page open so the user can
+                // retry; any other error closes the page.
                 if (err.code == 0)
                 {
                     HandleLoginResult((int)GHLoginResultCode.LOGIN_SUCCESS, err.msg, response.ToDictionary());
                 }
-                else if (err.code == 6 || err.code == -4100605)
+                else if (err.code == FenreNixTError.CODE_NET_ERROR || err.code == FenreNixTError.CODE_EMAIL_ERROR)
                 {
                     FenreNixUtils.ShowToastUI(err.msg);
                 }

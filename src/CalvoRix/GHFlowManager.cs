@@ -131,11 +131,11 @@ namespace CalvoRix
         #region 支付接口****************************************************************
         public void GPay(string orderId, string groupId, string areaId, string productId, string extendStr, GCallback gCallback)
         {
-            // Logged in means stored login info exists and has a non-empty userid. Otherwise code
-            // 4 is returned with null data and no request is sent.
+            // Logged in means stored login info exists and has a non-empty userid. Otherwise
+            // CODE_USER_NOT_LOGIN is returned with null data and no request is sent.
             if (GHLoginLocalData.GetLoginInfo() == null || string.IsNullOrEmpty(GHLoginLocalData.GetLoginInfo().userid))
             {
-                 gCallback(4, "请先登录", null);
+                 gCallback(FenreNixTError.CODE_USER_NOT_LOGIN, "请先登录", null);
                  return;
             }
             else

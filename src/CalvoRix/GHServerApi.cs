@@ -120,7 +120,7 @@ namespace CalvoRix {
         public static void FbLogin(string fbTokenStr, Action<GHError, GHLoginSuccessInfo> actionResult, bool isBind = false)
         {
             Dictionary<string, string> f = new Dictionary<string, string>();
-            f.Add("companyId", "503");
+            f.Add("companyId", LoginConstants.COMPANY_ID_FACEBOOK);
             f.Add("facebookToken", FenreNixUtils.GetNotNullString(fbTokenStr));
             GHNetworkManager.Instance.PostSecurity(isBind ? GHRequestConstants.GetFBBindUrl() : GHRequestConstants.GetLoginUrl(), f, actionResult);
         }
@@ -128,7 +128,7 @@ namespace CalvoRix {
         public static void TwitterLogin(string accessToken, string accessTokenSec, string thirdUserId, Action<GHError, GHLoginSuccessInfo> actionResult, bool isBind = false)
         {
             Dictionary<string, string> f = new Dictionary<string, string>();
-            f.Add("companyId", "505");
+            f.Add("companyId", LoginConstants.COMPANY_ID_TWITTER);
             f.Add("accessToken", FenreNixUtils.GetNotNullString(accessToken));
             f.Add("accessTokenSecret", FenreNixUtils.GetNotNullString(accessTokenSec));
             f.Add("thirdUserId", FenreNixUtils.GetNotNullString(thirdUserId));
@@ -144,7 +144,7 @@ namespace CalvoRix {
             f.Add("code", FenreNixUtils.GetNotNullString(code));
             f.Add("userName", FenreNixUtils.GetNotNullString(userName));
             f.Add("userEmail", FenreNixUtils.GetNotNullString(userEmail));
-            f.Add("companyId", "504");
+            f.Add("companyId", LoginConstants.COMPANY_ID_APPLE);
         
             GHNetworkManager.Instance.PostSecurity(isBind ? GHRequestConstants.GetAppleBindUrl() : GHRequestConstants.GetAppleLoginUrl(), f, actionResult);
         }
@@ -152,7 +152,7 @@ namespace CalvoRix {
         public static void LineLogin(string lineToken, string thirdUserId, Action<GHError, GHLoginSuccessInfo> actionResult, bool isBind = false)
         {
             Dictionary<string, string> f = new Dictionary<string, string>();
-            f.Add("companyId", "506");
+            f.Add("companyId", LoginConstants.COMPANY_ID_LINE);
             f.Add("lineToken", FenreNixUtils.GetNotNullString(lineToken));
             f.Add("thirdUserId", FenreNixUtils.GetNotNullString(thirdUserId));
             f.Add("lineType", "1");
@@ -162,7 +162,7 @@ namespace CalvoRix {
         public static void GoogleLogin(string googleToken, Action<GHError, GHLoginSuccessInfo> actionResult, bool isBind = false)
         {
             Dictionary<string, string> f = new Dictionary<string, string>();
-            f.Add("companyId", "502");
+            f.Add("companyId", LoginConstants.COMPANY_ID_GOOGLE);
             f.Add("googleToken", FenreNixUtils.GetNotNullString(googleToken));
             GHNetworkManager.Instance.PostSecurity(isBind ? GHRequestConstants.GetGoogleBindUrl() : GHRequestConstants.GetLoginUrl(), f, actionResult);
         }
