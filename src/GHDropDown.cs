@@ -44,11 +44,10 @@ public class GHDropDown : Dropdown
     {
         var blocker = base.CreateBlocker(rootCanvas);
 
-        object obj = this;
         // Reflection on the base Dropdown's private "m_Items"; if that field is renamed or
         // removed, itemInfo is null and this throws.
-        FieldInfo itemInfo = obj.GetType().BaseType.GetField("m_Items", BindingFlags.NonPublic | BindingFlags.Instance);
-        List<DropdownItem> items = (List<DropdownItem>)itemInfo.GetValue(obj);
+        FieldInfo itemInfo = GetType().BaseType.GetField("m_Items", BindingFlags.NonPublic | BindingFlags.Instance);
+        List<DropdownItem> items = (List<DropdownItem>)itemInfo.GetValue(this);
 
         for (int i = 0; i < items.Count; i++)
         {
@@ -81,9 +80,8 @@ public class GHDropDown : Dropdown
 
     public void OnDeleteClick(GHDropDownItemButton btn)
     {
-        long tag = btn.IndexTag;
         // Throws if no deleteAction was assigned.
-        deleteAction(tag);
+        deleteAction(btn.IndexTag);
     }
 
     protected override void DestroyItem(DropdownItem item)

@@ -147,7 +147,6 @@ public class GHHomeLogin : MonoBehaviour
         mVersionText.text = GHConfig.GH_VERSION;
         enterGameBt = GameObject.Find("GHEnter").GetComponent<Button>();
 
-        string itemName = "+86";
         // Builds option items but never adds them to any dropdown, so country codes have no
         // visible effect here.
         for (int i = 0; i < GUnityConstants.countryCodes.Length; i++)
@@ -556,7 +555,6 @@ public class GHHomeLogin : MonoBehaviour
         var curRect = gameObject.GetComponent<RectTransform>();
         // Null camera means screen-space overlay coordinates; with a camera canvas the hit test
         // would be off.
-        var bo = RectTransformUtility.RectangleContainsScreenPoint(curRect, Input.mousePosition, null);
-        return bo;
+        return RectTransformUtility.RectangleContainsScreenPoint(curRect, Input.mousePosition, null);
     }
 }

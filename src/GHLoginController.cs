@@ -54,8 +54,7 @@ public class GHLoginController : MonoBehaviour
         if (tmpLoginInfo.autokey != null && tmpLoginInfo.autokey.Length > 0)
         {
             GHServerApi.AutoLogin(tmpLoginInfo.autokey, tmpLoginInfo.userid,
-                (CalvoRix.Networking.GHError error
-                , CalvoRix.GHLoginSuccessInfo da) =>
+                (GHError error, GHLoginSuccessInfo da) =>
                 {
                     if (error.code == 0)
                     {

@@ -185,7 +185,7 @@ namespace CalvoRix
 				// half its own height plus 50 below the anchor, so a 400-tall block lands at y =
 				// -250.
 				m_BgHeight = 700;
-				RectTransform bgRect = base.gameObject.transform.GetComponent<RectTransform>();
+				RectTransform bgRect = gameObject.transform.GetComponent<RectTransform>();
 				bgRect.sizeDelta = new Vector2(m_BgWidth, m_BgHeight);
 
 				RectTransform loginContentRect = LoginContentObject.transform.GetComponent<RectTransform>();
@@ -246,7 +246,7 @@ namespace CalvoRix
 				// shrink the background twice. At present it only runs from Start, because
 				// SwitchQRCodeOrEmailLogin never sets Unkonwn.
 				m_BgHeight = (int)(m_BgHeight - loginContentRect.sizeDelta.y - moreLoginTitleRect.sizeDelta.y);
-				RectTransform bgRect = base.gameObject.transform.GetComponent<RectTransform>();
+				RectTransform bgRect = gameObject.transform.GetComponent<RectTransform>();
 				bgRect.sizeDelta = new Vector2(m_BgWidth, m_BgHeight);
 			}
 			else if (m_LoginPageType == FenreNixLoginPageType.Email)
@@ -368,14 +368,14 @@ namespace CalvoRix
 				!loginTypes.Contains(FenreNixLoginType.Facebook))
 			{
 				RectTransform moreLoginTitleRect = MoreLoginTypeGameObject.transform.GetComponent<RectTransform>();
-				RectTransform bgRect = base.gameObject.transform.GetComponent<RectTransform>();
+				RectTransform bgRect = gameObject.transform.GetComponent<RectTransform>();
 				bgRect.sizeDelta = new Vector2(m_BgWidth, m_BgHeight - moreLoginTitleRect.sizeDelta.y);
 
 				MoreLoginTypeGameObject.SetActive(false);
 			}
 			else
 			{
-				RectTransform bgRect = base.gameObject.transform.GetComponent<RectTransform>();
+				RectTransform bgRect = gameObject.transform.GetComponent<RectTransform>();
 				bgRect.sizeDelta = new Vector2(m_BgWidth, m_BgHeight);
 
 				MoreLoginTypeGameObject.SetActive(true);
@@ -847,7 +847,7 @@ namespace CalvoRix
 
 			try
 			{
-				UnityEngine.Object.Destroy(base.gameObject);
+				Destroy(gameObject);
 			}
 			catch
 			{

@@ -207,8 +207,7 @@ namespace CalvoRix
             // Round-trip "o" format with the local offset, for example
             // 2024-05-01T10:15:30.1234567+08:00; InvariantCulture keeps the digits and separators
             // the same on every locale.
-            string curTime = DateTime.Now.ToString("o", CultureInfo.InvariantCulture);
-            return curTime;
+            return DateTime.Now.ToString("o", CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -219,8 +218,7 @@ namespace CalvoRix
         {
             // Unity's enum name, such as "ChineseSimplified", unlike the culture name below, such
             // as "zh-CN".
-            string language = Application.systemLanguage.ToString();
-            return language;
+            return Application.systemLanguage.ToString();
         }
 
         /// <summary>
@@ -229,8 +227,7 @@ namespace CalvoRix
         /// <returns></returns>
         public static string system_language_process()
         {
-            string language_process = CultureInfo.CurrentUICulture.Name;
-            return language_process;
+            return CultureInfo.CurrentUICulture.Name;
         }
 
         /// <summary>

@@ -92,7 +92,7 @@ namespace CalvoRix
                 // retry; any other error closes the page.
                 if (err.code == 0)
                 {
-                    HandleLoginResult((int)GHLoginResultCode.LOGIN_SUCCESS, err.msg, response.ToDictionary());
+                    HandleLoginResult(GHLoginResultCode.LOGIN_SUCCESS, err.msg, response.ToDictionary());
                 }
                 else if (err.code == FenreNixTError.CODE_NET_ERROR || err.code == FenreNixTError.CODE_EMAIL_ERROR)
                 {
@@ -188,7 +188,7 @@ namespace CalvoRix
         /// </summary>
         public void PicCheckSendVerCode(string captchaInfo, string flowId)
         {
-            ShowWebCaptcha(captchaInfo, new GCallback<string>((code, msg, outInfo) =>
+            ShowWebCaptcha(captchaInfo, (code, msg, outInfo) =>
             {
                 if (code == 0)
                 {
@@ -229,7 +229,7 @@ namespace CalvoRix
                     // A failed or closed captcha only re-enables sending; no toast is shown.
                     m_IsSendSms = false;
                 }
-            }));
+            });
         }
 
         /// <summary>

@@ -71,7 +71,7 @@ namespace CalvoRix
                 {
                     // Prefers the server's status message and falls back to the error text when it
                     // is empty.
-                    Callback.Invoke((int)FenrenixReturnCode.createOrderMaterialBuyFailed, FenreNixUtils.IsStrEmpty(data?.message) ? err.msg : data?.message, new Dictionary<string, string>());
+                    Callback.Invoke(FenrenixReturnCode.createOrderMaterialBuyFailed, FenreNixUtils.IsStrEmpty(data?.message) ? err.msg : data?.message, new Dictionary<string, string>());
                 }
                 else
                 {

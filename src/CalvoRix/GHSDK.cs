@@ -153,13 +153,12 @@ namespace CalvoRix
         /// <param name="apiParams"></param>
         private void ApiCallReport(string methodName, Dictionary<string, string> apiParams)
         {
-            string eventName = CALVORIX_API_CALL;  //  统计日志public参数
             Dictionary<string, object> postBody = new Dictionary<string, object>();   //  统计日志业务参数
             postBody.Add(ObveTix.GLogKey.method_name, methodName);
             // The serialized parameters are cut to at most 500 characters by GetSubString before
             // being added to the event.
             postBody.Add(ObveTix.GLogKey.api_params, FenreNixUtils.GetSubString(FenreNixUtils.DicToString(apiParams), 500));
-            FenreNixLog.OnEvent(eventName, postBody);
+            FenreNixLog.OnEvent(CALVORIX_API_CALL, postBody);
         }
 
         /// <summary>

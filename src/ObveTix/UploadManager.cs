@@ -47,15 +47,15 @@ namespace ObveTix
             var postBytes = System.Text.Encoding.UTF8.GetBytes(postStr);
             // The body is sent raw as UTF-8 JSON; the Content-Type header must match it for the
             // log server to parse the body.
-            uwr.uploadHandler = (UploadHandler) new UploadHandlerRaw(postBytes);
-            uwr.downloadHandler = (DownloadHandler) new DownloadHandlerBuffer();
+            uwr.uploadHandler = new UploadHandlerRaw(postBytes);
+            uwr.downloadHandler = new DownloadHandlerBuffer();
             uwr.SetRequestHeader("Content-Type", "application/json");
 
             yield return uwr.SendWebRequest();
             // The upload buffer is released once the send completes; the download handler stays
             // alive so its text can still be read below, and the request is disposed last.
             uwr.uploadHandler.Dispose();
-            GHDebug.Log($"Log Status Code: " + uwr.responseCode);
+            GHDebug.Log("Log Status Code: " + uwr.responseCode);
 
             // Both network and HTTP errors count as failures, so a 4xx or 5xx response is treated
             // as an error.
